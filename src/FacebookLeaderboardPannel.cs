@@ -757,6 +757,9 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 		{
 			return;
 		}	
+		// The new score goes up (at most once in ten minutes) and into the player's own row.
+		ParseConnection.GetInstance().UpdateLocalScoreToServer();
+		ParseConnection.GetInstance().UpdateMyScoresToLocal();
 	}
 
 	private void AskLifeCallBack(FBResult response)
@@ -1186,6 +1189,17 @@ public class FacebookLeaderboardPannel : MonoBehaviour
         friends = FBUtil.DeserializeJSONFriends( result.Text );
 
         NotifyFriendsLoaded();
+
+        // Nothing else fetches the requests sent to the player. CheckPendingAppRequest shows them
+        // one at a time.
+        FB.API( "/me/apprequests", Facebook.HttpMethod.GET, delegate( FBResult requests )
+        {
+            if( requests.Error == null )
+            {
+                gRequestItems = new ArrayList( (MiniJSON.Json.Deserialize( requests.Text ) as Dictionary<string,object>)["data"] as List<object> );
+                CheckPendingAppRequest();
+            }
+        });
     }
     
     public void NotifyFriendsLoaded()
@@ -1378,6 +1392,25 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 		if(!_inited)
 		{
 			return;
+		}
+
+		gameObject.SetActive(true);
+		iTween.MoveTo(gameObject, iTween.Hash("position", new Vector3(gameObject.transform.localPosition.x, SHOW_POS_Y, gameObject.transform.localPosition.z),
+		                                      "time", tweenTime,
+		                                      "islocal", true,
+		                                      "onComplete", "OnWindowShowComplete",
+		                                      "onCompleteTarget", gameObject));
+		if(donotConstructLeaderBoard)
+		{
+			return;
+		}
+		if(highestStage)
+		{
+			ConstructStageLeaderBoard();
+		}
+		else
+		{
+			ConstructScoresLeaderBoard(MainView.GetInstance().SelectedStage);
 		}
 	}
     private void OnWindowShowComplete()

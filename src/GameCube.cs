@@ -1150,15 +1150,52 @@ public class GameCube : MonoBehaviour {
 	}//update
 
     public void SniffDragSwipe(bool dLeft) {
+        if (_sniff > 0) {
+            StopSniff();
+        }
+
+        BackupSniffPos();
+        _sniff = SNIFF_TYPE_DRAG_SWIPE;
+        sniffDragSwipMagicFlag = dLeft;
+        sniffDragSwipeDirection = true;
+        sniffDragSwipeWScaleAmt = 1;
+        sniffDragSwipeScaleTimes = 1;
     }
 
     public void SniffDestroyJump() {
+        if (_sniff > 0) {
+            StopSniff();
+        }
+
+        BackupSniffPos();
+        _sniff = SNIFF_TYPE_DESTROY_SCALE;
+        sniffDestroyScaleDirection = true;
+        sniffDestroyScaleAmt = 1;
+        sniffDestroyScaleTimes = 1;
     }
 
     public void SniffStageJump() {
+        if (_sniff > 0) {
+            StopSniff();
+        }
+
+        BackupSniffPos();
+        _sniff = SNIFF_TYPE_STAGE_JUMP;
+        sniffStageJumpDirection = true;
+        sniffStageJumpWScaleAmt = 1;
+        sniffStageJumpScaleTimes = 1;
     }
 
     public void SniffSelectJump() {
+        if (_sniff > 0) {
+            StopSniff();
+        }
+
+        BackupSniffPos();
+        _sniff = SNIFF_TYPE_SELECT_JUMP;
+        sniffSelectJumpDirection = true;
+        sniffSelectJumpWScaleAmt = 1;
+        sniffSelectJumpScaleTimes = 1;
     }
 
     /// <summary>
@@ -1189,7 +1226,22 @@ public class GameCube : MonoBehaviour {
     }
 
     private void CheckDestroySniff() {
-
+        if (_sniff != SNIFF_TYPE_DESTROY_SCALE) {
+            return;
+        }
+        // The cube swells to 1.2 and eases back to 1.1 over the pending destroy's frames.
+        if (sniffDestroyScaleDirection) {
+            sniffDestroyScaleAmt += sniffDestroyScaleStep * Time.deltaTime;
+            if (sniffDestroyScaleAmt >= 1.2f) {
+                sniffDestroyScaleDirection = false;
+            }
+        }else {
+            sniffDestroyScaleAmt -= sniffDestroyScaleStep * Time.deltaTime;
+            if (sniffDestroyScaleAmt <= 1.1f) {
+                _sniff = 0;
+            }
+        }
+        transform.localScale = new Vector3(sniffDestroyScaleAmt, sniffDestroyScaleAmt, 1);
     }
 
     private const float sniffFallJumpScaleStep = 3f;

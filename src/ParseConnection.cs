@@ -469,7 +469,8 @@ public class ParseConnection : MonoBehaviour
                         var scores = task.Result;
                         
                         //write to json area
-                        friendsScore = new List<object>();
+                        // Built aside and handed over whole, so the main thread never reads a half-built list.
+                        List<object> loaded = new List<object>();
                         foreach (var aScore in scores)
                         {
                             Dictionary<string, object>stageScore = new Dictionary<string, object>();
@@ -487,12 +488,14 @@ public class ParseConnection : MonoBehaviour
                                     stageScore["level" + stage] = 0;
                                 }
                             }
-                            friendsScore.Add(stageScore);
+                            loaded.Add(stageScore);
                         }
+                        friendsScore = loaded;
 
                         //write to local area
-                        _pendingSaveScoresJsonTxt = true;
+                        // The text before its flag: Update may run between the two lines.
                         _pendingSaveScoresJsonString = Json.Serialize(friendsScore);
+                        _pendingSaveScoresJsonTxt = true;
                         _pendingSaveRetrieveTime = true;
                         _pendingScoresLoaded = true;
 

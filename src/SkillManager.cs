@@ -86,6 +86,7 @@ public class SkillManager : MonoBehaviour
     {
         _instance = this;
         _tempArray = new int[QUEUE_SIZE];
+        InitSkill();
     }
     
     void Update()
@@ -202,5 +203,7 @@ public class SkillManager : MonoBehaviour
     {
         GameObject go = null;
         bool sputtering = false;
+        GameObject[] prefabs = {skillEffectFirePrefab, skillEffectWaterPrefab, skillEffectWoodPrefab, skillEffectStonePrefab, skillEffectMetalPrefab, skillEffectBlackPrefab, skillEffectWhitePrefab};
+        go = Instantiate(prefabs[skillID - 1]) as GameObject;
     }
 }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GameResultOKButton : MonoBehaviour {
+	void OnClick() {
+		GameView.GetInstance().CloseResult();
+	}
+}

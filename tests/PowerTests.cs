@@ -1,0 +1,219 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PowerTests {
+	// Opens the stage from the map as a player does (the stage before it cleared) and lets the board settle.
+	static void Play(int stage) {
+		TestScene.Start();
+		if(stage > 1) {
+			StageManager.SaveStageScore(stage - 1, 1);
+		}
+		TestScene.Play("tap Stage" + stage, "tap Play-Button");
+		Host.Frames(200);
+	}
+
+	static GameCube Cube(int x, int y) {
+		foreach(GameObject go in Host.Objects()) {
+			GameCube c = go.activeInHierarchy ? go.GetComponent(typeof(GameCube)) as GameCube : null;
+			if(c != null && c.GetCOX() == x && c.GetCOY() == y && !c.IsDestroying()) {
+				return c;
+			}
+		}
+		return null;
+	}
+
+	static GameObject[] Row(int x) {
+		return Enumerable.Range(0, 8).Select(y => Cube(x, y).gameObject).ToArray();
+	}
+
+	static int PowerCubes() {
+		return Host.Objects().Select(go => go.GetComponent(typeof(GameCube)) as GameCube).Count(c => c != null && c.IsPowerCube());
+	}
+
+	// A tap on the cube: pressed and released where it was pressed.
+	static void TapCube(int x, int y) {
+		Commands.Run("swipe " + x + " " + y + " tap");
+	}
+
+	static int Seconds(string clock) {
+		string[] p = clock.Split(':');
+		return int.Parse(p[0]) * 60 + int.Parse(p[1]);
+	}
+
+	[Fact]
+	public void TappedRowPowerCubeClearsItsRow() {
+		Play(12);
+		Cube(2, 3).NotifyCubePowerGenEx(GameCube.POWER_DESTROY_ROW);
+		GameObject[] row = Row(2);
+		GameObject above = Cube(4, 3).gameObject;
+		TapCube(2, 3);
+		Host.Frames(40);
+		Assert.All(row, go => Assert.True(go == null));
+		Assert.True(above != null);
+		Assert.True(GameView.GetInstance().Score >= 8 * 200);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void SixJewelsInOneMoveMakeAPowerCubeElsewhere() {
+		Play(12);
+		// Rows 0-3, bottom up: swiping (0,3) up makes a line of 2 in row 0 and a line of 1 in row 1.
+		int[,] rows = {
+			{3, 2, 2, 1, 4, 3, 4, 3},
+			{4, 1, 1, 2, 3, 4, 3, 4},
+			{3, 5, 3, 5, 3, 5, 3, 5},
+			{5, 4, 5, 4, 5, 4, 5, 4}
+		};
+		for(int x = 0; x < 4; x++) {
+			for(int y = 0; y < 8; y++) {
+				Cube(x, y).SetCubeType(rows[x, y], false);
+			}
+		}
+		Commands.Run("swipe 0 3 up");
+		// The sixth jewel's marker flies once its cube goes; cascades may send more.
+		for(int i = 0; i < 600 && (PowerCubes() == 0 || GameEngine.GetInstance().HavePowerFlying()); i++) {
+			Host.Frame();
+		}
+		Assert.True(PowerCubes() >= 1);
+		Assert.False(GameEngine.GetInstance().HavePowerFlying());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void HammerTakesOneLayerOfChainOrIcePerHit() {
+		Play(3);
+		GameCube chained = Cube(7, 1);
+		Assert.True(chained.IsChain2());
+		TestScene.Play("tap Prop1-Button");
+		Assert.True(GameBottomViewBanner.GetInstance().ChuiPressed);
+		TapCube(7, 1);
+		Host.Frames(30);
+		Assert.False(GameBottomViewBanner.GetInstance().ChuiPressed);
+		Assert.True(chained.IsChain1());
+		TestScene.Play("tap Prop1-Button");
+		TapCube(7, 1);
+		Host.Frames(30);
+		Assert.True(chained != null && !chained.IsChained());
+
+		GameCube iced = Cube(5, 0);
+		Assert.True(iced.IsSpreadIce());
+		TestScene.Play("tap Prop1-Button");
+		TapCube(5, 0);
+		Host.Frames(30);
+		Assert.True(iced != null && !iced.IsSpreadIce());
+		Assert.Equal(3, UmengStandIn.Events.Count(e => e.Name == "Use Hammer"));
+	}
+
+	[Fact]
+	public void RowPowerTakesOneLayerOfEachChainOnItsWay() {
+		Play(3);
+		Cube(7, 3).NotifyCubePowerGenEx(GameCube.POWER_DESTROY_ROW);
+		GameCube left = Cube(7, 1), right = Cube(7, 6);
+		TapCube(7, 3);
+		Host.Frames(40);
+		Assert.True(left.IsChain1() && right.IsChain1());
+	}
+
+	[Fact]
+	public void BombAtTheBoardEdgeClearsWhatIsOnTheBoard() {
+		Play(12);
+		GameObject[] corner = { Cube(0, 0).gameObject, Cube(0, 1).gameObject, Cube(1, 0).gameObject, Cube(1, 1).gameObject };
+		GameObject outside = Cube(2, 2).gameObject;
+		TestScene.Play("tap Prop3-Button");
+		Assert.True(GameBottomViewBanner.GetInstance().BombPressed);
+		TapCube(0, 0);
+		Host.Frames(75);
+		Assert.All(corner, go => Assert.True(go == null));
+		Assert.True(outside != null);
+		Assert.False(GameBottomViewBanner.GetInstance().BombPressed);
+		Assert.Single(UmengStandIn.Events, e => e.Name == "Use Bomb");
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TimePropAddsSixtySeconds() {
+		Play(2);
+		int before = Seconds(GameClock.GetInstance().timeLabel.text);
+		TestScene.Play("tap Prop2-Button");
+		Host.Frames(60);
+		int after = Seconds(GameClock.GetInstance().timeLabel.text);
+		Assert.InRange(after - before, 55, 60);
+		Assert.Single(UmengStandIn.Events, e => e.Name == "Use Time");
+	}
+
+	[Fact]
+	public void CoinFruitPaysOneCoin() {
+		Play(12);
+		Cube(3, 3).SetCubeType(3, false);
+		int coins = UserManager.GetInstance().Corns;
+		TestScene.Play("tap Prop1-Button");
+		TapCube(3, 3);
+		Host.Frames(125);
+		Assert.Equal(coins + 1, UserManager.GetInstance().Corns);
+	}
+
+	[Fact]
+	public void MatchedFruitsGatherIntoTheStageTarget() {
+		Play(1);
+		// Stage 1's fixed board: row 1 reads 1 4 1 1, so the 1 swiped right makes a line of three.
+		Commands.Run("swipe 1 0 right");
+		Host.Frames(120);
+		Assert.Equal(3, StageManager.GetInstance().GetGatheredNum(1));
+		Assert.Contains("Fruit1Gather 3/3", Scene.Show());
+	}
+
+	[Fact]
+	public void TrappedFruitTakesCreditsFromItsTypeAndFromPowers() {
+		Play(7);
+		GameCube trapped = Cube(5, 1);
+		Assert.True(trapped.Trapped);
+		GameCube same = Enumerable.Range(0, 8).Select(y => Cube(0, y)).First(c => c != null);
+		same.SetCubeType(trapped.GetCubeType(), false);
+		TestScene.Play("tap Prop1-Button");
+		TapCube(0, same.GetCOY());
+		Host.Frames(60);
+		Assert.Equal(1, trapped.TrappedCredit);
+
+		// Credits from fruits of its type may still arrive; the bomb's hit is the one step of 5 or more.
+		TestScene.Play("tap Prop3-Button");
+		TapCube(5, 1);
+		int step = 0;
+		for(int i = 0; i < 120 && step < 5; i++) {
+			int credit = trapped.TrappedCredit;
+			Host.Frame();
+			step = trapped.TrappedCredit - credit;
+		}
+		// 5 for the power hit, 1 for the hit itself.
+		Assert.Equal(5 + 1, step);
+	}
+
+	[Fact]
+	public void PaidPurchasesAreGrantedOnce() {
+		TestScene.Start();
+		TestScene.Play("tap Shop-Button");
+		UserManager user = UserManager.GetInstance();
+		int coins = user.Corns;
+		GoogleIABStandIn.PayNextPurchase();
+		TestScene.Play("tap Buy2000C-Button", "frames 10");
+		Assert.Equal(coins + 2000, user.Corns);
+		GoogleIABStandIn.PayNextPurchase();
+		TestScene.Play("tap BuyREMOVEAD-Button", "frames 10");
+		Assert.True(user.AdDisabled);
+		Assert.Equal(coins + 2000, user.Corns);
+		GoogleIABStandIn.PayNextPurchase();
+		TestScene.Play("tap BuyFULL-Button", "frames 10");
+		Assert.Equal(coins + 2000 + 99999, user.Corns);
+		Assert.False(IAPConnection.GetInstance().Purchasing);
+		Assert.Equal(2, UmengStandIn.Events.Count(e => e.Name.StartsWith("Bonus")));
+
+		// Time is bought on a time stage: short of coins, the restart opens the shop.
+		Play(2);
+		UserManager.GetInstance().UseCorns(UserManager.GetInstance().Corns);
+		TestScene.Play("tap Pause-Button", "tap PauseRestart-Button");
+		int before = Seconds(GameClock.GetInstance().timeLabel.text);
+		GoogleIABStandIn.PayNextPurchase();
+		TestScene.Play("tap Buy2MIN-Button", "frames 10");
+		Assert.InRange(Seconds(GameClock.GetInstance().timeLabel.text) - before, 115, 120);
+	}
+}

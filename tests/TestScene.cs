@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the example's scene for a test, with its own save folder, so no test sees another's state.
+/// </summary>
+public static class TestScene {
+	public static void Start() {
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Settings.Apply(dir);
+		Host.Quiet = true;
+		AdsStandIn.Reset();
+		GoogleIABStandIn.Reset();
+		UmengStandIn.Events.Clear();
+		Scene.Build();
+		Commands.Threaded = false;
+	}
+
+	// Runs typed commands one after another, with the frames between them that a finger leaves.
+	public static string Play(params string[] lines) {
+		string last = "";
+		foreach(string line in lines) {
+			last = Commands.Run(line);
+			Host.Frames(2);
+		}
+		return last;
+	}
+}
