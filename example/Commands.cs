@@ -5,8 +5,8 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// One typed command a line, each doing what a finger does: tap NAME, swipe ROW COL up|down|left|right,
-/// frames N, wait SECONDS, show, quit.
+/// One typed command a line, each doing what a finger does: tap NAME, tap ROW COL (a cube),
+/// swipe ROW COL up|down|left|right, frames N, wait SECONDS, show, quit.
 /// </summary>
 public static class Commands {
 	// Set by the program when a frame thread runs the loop at real speed; otherwise frames run here.
@@ -19,6 +19,10 @@ public static class Commands {
 		}
 		switch(w[0]) {
 		case "tap":
+			int row, colum;
+			if(w.Length == 3 && int.TryParse(w[1], out row) && int.TryParse(w[2], out colum)) {
+				return Swipe(row, colum, "none");
+			}
 			return Tap(string.Join(" ", w, 1, w.Length - 1));
 		case "swipe":
 			if(w.Length < 4) {
@@ -58,7 +62,7 @@ public static class Commands {
 		});
 	}
 
-	// Touch 0 goes down on the cube at (row, colum) and moves 40 pixels the given way.
+	// Touch 0 goes down on the cube at (row, colum) and moves 40 pixels the given way, or not at all for a tap.
 	static string Swipe(int row, int colum, string dir) {
 		return Locked(() => {
 			GameCube cube = null;

@@ -13,6 +13,11 @@ public class FriendIconItemScript : MonoBehaviour {
 		set { _facebookId = value; }
 	}
 
+	// The widget that shows the picture.
+	protected virtual UITexture Icon(){
+		return GetComponent(typeof(UITexture)) as UITexture;
+	}
+
 	void Start () {
 		UpdateFriendProfile();
 	}
@@ -22,8 +27,7 @@ public class FriendIconItemScript : MonoBehaviour {
 			return;
 		}
 		if(UserProfileImageManager.GetInstance().IsHaveProfile(_facebookId)){
-			UITexture icon = GetComponent(typeof(UITexture)) as UITexture;
-			icon.mainTexture = UserProfileImageManager.GetInstance().GetProfile(_facebookId);
+			Icon().mainTexture = UserProfileImageManager.GetInstance().GetProfile(_facebookId);
 		}
 		else if(!_requested){
 			// The manager tells the panel when the picture is in, and the panel calls back here.

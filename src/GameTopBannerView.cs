@@ -69,23 +69,7 @@ public class GameTopBannerView : MonoBehaviour {
 		if(target <= 0) {
 			return;
 		}
-		icon.spriteName = GatherSpriteName(StageManager.GetInstance().GetGatherType(slot));
+		icon.spriteName = StageTargetObj.TargetSpriteName(StageManager.GetInstance().GetGatherType(slot));
 		label.text = StageManager.GetInstance().GetGatheredNum(slot) + "/" + target;
-	}
-
-	private string GatherSpriteName(int type) {
-		switch(type) {
-			case 33:
-				return "cubeEgg3";
-			case 48:
-				return "cubeFlower3";
-			case 52:
-				return "FruitPig";
-			case 60:
-				return "caseFull";
-			case 100:
-				return "CubeDiamondGather";
-		}
-		return "Fruit" + type + "Gather";
 	}
 }

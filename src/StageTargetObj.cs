@@ -43,7 +43,8 @@ public class StageTargetObj : MonoBehaviour {
 		targetLabels[i].text = "x" + count;
 	}
 
-	private static string TargetSpriteName(int type) {
+	// The icon of a gathered type, on the description and on the game's top banner.
+	public static string TargetSpriteName(int type) {
 		switch(type) {
 		case 33:
 			return "cubeEgg3";

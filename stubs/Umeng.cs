@@ -9,7 +9,7 @@ public static class UmengStandIn {
 
 namespace Umeng {
 	public static class GA {
-		public enum BonusSource { Source2 = 2, Source3 = 3, Source4 = 4, Source5 = 5, Source7 = 7 }
+		public enum BonusSource { Source2 = 2, Source3 = 3, Source4 = 4, Source5 = 5, Source6 = 6, Source7 = 7 }
 
 		public static void Bonus(double coin, BonusSource source) { UmengStandIn.Events.Add(("Bonus " + source, new[] { coin })); }
 		public static void Use(string item, int amount, double price) { UmengStandIn.Events.Add(("Use " + item, new double[] { amount, price })); }

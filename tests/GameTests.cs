@@ -142,7 +142,9 @@ public class GameTests {
 
 		// The 5 swapped in makes a column of three; what falls then lines up 3 3 3 and 4 4 4.
 		TestScene.Play("swipe 2 3 right");
-		Host.Frames(240);
+		Host.Frames(30);
+		Assert.Equal(600, Score());
+		Host.Frames(55);
 
 		// 3 cubes at 200, then 6 at twice that.
 		Assert.True(Score() >= 600 + 6 * 400, "score " + Score());

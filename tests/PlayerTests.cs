@@ -10,17 +10,6 @@ using Xunit;
 public class PlayerTests {
 	static int Coins { get { return UserManager.GetInstance().Corns; } }
 
-	// Frames pass (Facebook answers through the frame loop) until the screen shows the text.
-	static string Until(string text) {
-		string show = "";
-		for(int i = 0; i < 400 && !(show = Scene.Show()).Contains(text); i++) {
-			Host.Frame();
-			Thread.Sleep(2);
-		}
-		Assert.Contains(text, show);
-		return show;
-	}
-
 	// Stage 1 from the map, paused.
 	static string PlayAndPause() {
 		TestScene.Play("tap Stage1", "tap Play-Button", "frames 60");
@@ -69,9 +58,9 @@ public class PlayerTests {
 		TestScene.Start();
 		// The first tap connects to Facebook, the second shares.
 		TestScene.Play("tap DailyShare-Button");
-		Until("connect button: Connected");
+		TestScene.Until("connect button: Connected");
 		TestScene.Play("tap DailyShare-Button");
-		Until("you can continue your game free now");
+		TestScene.Until("you can continue your game free now");
 		TestScene.Play("tap WarningOK-Button", "tap CloseDailyShare-Button");
 		Assert.DoesNotContain("window DailyShareWindow", Scene.Show());
 		int coins = Coins;
@@ -95,7 +84,7 @@ public class PlayerTests {
 
 		// The billing answers unpaid: a warning, and the coins stay.
 		TestScene.Play("tap Buy2000C-Button", "frames 5");
-		show = Until("The purchase did not go through.");
+		show = TestScene.Until("The purchase did not go through.");
 		Assert.Contains("coins: 400", show);
 		show = TestScene.Play("tap WarningOK-Button", "tap ShopClose-Button", "show");
 		Assert.DoesNotContain("window CoinShopWindow", show);
@@ -171,11 +160,11 @@ public class PlayerTests {
 	public void DailyShareIsReadyOnceADay() {
 		TestScene.Start();
 		TestScene.Play("tap DailyShare-Button");
-		Until("connect button: Connected");
+		TestScene.Until("connect button: Connected");
 		TestScene.Play("tap DailyShare-Button");
-		Until("you can continue your game free now");
+		TestScene.Until("you can continue your game free now");
 		TestScene.Play("tap WarningOK-Button", "tap DailyShare-Button");
-		Until("You have claimed you share reward today");
+		TestScene.Until("You have claimed you share reward today");
 
 		// Started again the same day: no daily share window.
 		PlayerPrefs.Save();

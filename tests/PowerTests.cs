@@ -23,6 +23,14 @@ public class PowerTests {
 		return null;
 	}
 
+	// Lets frames pass until no cube moves or is being destroyed (a press is ignored meanwhile).
+	static void Settle() {
+		for(int i = 0; i < 600 && Host.Objects().Select(go => go.GetComponent(typeof(GameCube)) as GameCube)
+				.Any(c => c != null && (c.IsDestroying() || c.IsMoving() || c.IsFalling())); i++) {
+			Host.Frame();
+		}
+	}
+
 	static GameObject[] Row(int x) {
 		return Enumerable.Range(0, 8).Select(y => Cube(x, y).gameObject).ToArray();
 	}
@@ -33,7 +41,7 @@ public class PowerTests {
 
 	// A tap on the cube: pressed and released where it was pressed.
 	static void TapCube(int x, int y) {
-		Commands.Run("swipe " + x + " " + y + " tap");
+		Commands.Run("tap " + x + " " + y);
 	}
 
 	static int Seconds(string clock) {
@@ -164,20 +172,44 @@ public class PowerTests {
 	}
 
 	[Fact]
+	public void MatchBesideAFlowerAndAnEnemyHitsThemOnce() {
+		Play(8);
+		GameCube flower = Cube(7, 6), enemy = Cube(5, 5);
+		Assert.Equal(46, flower.GetCubeType());
+		Assert.Equal(14, enemy.GetCubeType());
+		// Swiping (5,6) up makes 1 1 1 in row 6, under the flower and above the enemy.
+		int[][] cells = { new[]{6, 5, 1}, new[]{6, 6, 2}, new[]{6, 7, 1}, new[]{5, 6, 1}, new[]{6, 4, 3}, new[]{5, 7, 3}, new[]{4, 6, 4} };
+		foreach(int[] c in cells) {
+			Cube(c[0], c[1]).SetCubeType(c[2], false);
+		}
+		Commands.Run("swipe 5 6 up");
+		Host.Frames(60);
+		Assert.Equal(47, flower.GetCubeType());
+		Assert.Equal(15, enemy.GetCubeType());
+	}
+
+	[Fact]
 	public void TrappedFruitTakesCreditsFromItsTypeAndFromPowers() {
 		Play(7);
-		GameCube trapped = Cube(5, 1);
-		Assert.True(trapped.Trapped);
+		GameCube trapped = Cube(5, 1), other = Cube(5, 6);
+		Assert.True(trapped.Trapped && other.Trapped);
 		GameCube same = Enumerable.Range(0, 8).Select(y => Cube(0, y)).First(c => c != null);
 		same.SetCubeType(trapped.GetCubeType(), false);
 		TestScene.Play("tap Prop1-Button");
 		TapCube(0, same.GetCOY());
-		Host.Frames(60);
-		Assert.Equal(1, trapped.TrappedCredit);
+		// The credit goes to a trapped fruit of that type (either, when both are).
+		int credits = 0;
+		for(int i = 0; i < 120 && credits == 0; i++) {
+			Host.Frame();
+			credits = trapped.TrappedCredit + (other.GetCubeType() == trapped.GetCubeType() ? other.TrappedCredit : 0);
+		}
+		Assert.Equal(1, credits);
 
 		// Credits from fruits of its type may still arrive; the bomb's hit is the one step of 5 or more.
+		// Trapped fruits fall like others: the bomb goes where it is now.
+		Settle();
 		TestScene.Play("tap Prop3-Button");
-		TapCube(5, 1);
+		TapCube(trapped.GetCOX(), trapped.GetCOY());
 		int step = 0;
 		for(int i = 0; i < 120 && step < 5; i++) {
 			int credit = trapped.TrappedCredit;

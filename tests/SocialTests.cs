@@ -17,22 +17,11 @@ public class SocialTests {
 	static int Coins { get { return UserManager.GetInstance().Corns; } }
 	static int Lives { get { return LifeManager.GetInstance().CurrentLives; } }
 
-	// Frames pass (Parse answers on worker threads) until the screen shows the text.
-	static string Until(string text) {
-		string show = "";
-		for(int i = 0; i < 400 && !(show = Scene.Show()).Contains(text); i++) {
-			Host.Frame();
-			Thread.Sleep(2);
-		}
-		Assert.Contains(text, show);
-		return show;
-	}
-
 	// Connects and waits for the friends' scores and pictures on the map.
 	static void Connect() {
 		TestScene.Play("tap FacebookConnect-Button");
-		Until("connect button: Connected");
-		Until("Bea at Stage12 (picture)");
+		TestScene.Until("connect button: Connected");
+		TestScene.Until("Bea at Stage12 (picture)");
 	}
 
 	// The session ends (nothing in the game logs out); the connect button wakes up on the next frames.
@@ -98,12 +87,12 @@ public class SocialTests {
 		Connect();
 		Eventually(() => ParseRow(Me) != null);
 		TestScene.Play("tap Leaderboard-Button");
-		string show = Until("leaderboard (highest stage):\n  1. Bea  stage 12 (picture)\n  2. Carl  stage 5 (picture)\n  3. Dana  stage 3 (picture)\n"
+		string show = TestScene.Until("leaderboard (highest stage):\n  1. Bea  stage 12 (picture)\n  2. Carl  stage 5 (picture)\n  3. Dana  stage 3 (picture)\n"
 			+ "  4. me  stage 0 (picture)\n  - Eli  (not playing yet) (picture)\n  - Fay  (not playing yet) (picture)\n");
 		Assert.Contains("friends on map:  Bea at Stage12 (picture)  Carl at Stage5 (picture)  Dana at Stage3 (picture)", show);
 
 		TestScene.Play("tap Stage1", "tap StageLeaderboard-Button");
-		Until("leaderboard (stage scores):\n  1. Carl  5200 (picture)\n  2. Bea  2550 (picture)\n  3. Dana  1800 (picture)\n  4. me  0 (picture)\n");
+		TestScene.Until("leaderboard (stage scores):\n  1. Carl  5200 (picture)\n  2. Bea  2550 (picture)\n  3. Dana  1800 (picture)\n  4. me  0 (picture)\n");
 
 		TestScene.Play("tap LeaderboardClose-Button", "frames 70");
 		Assert.DoesNotContain("leaderboard", Scene.Show());
@@ -117,7 +106,7 @@ public class SocialTests {
 		TestScene.Play("tap Leaderboard-Button");
 		Assert.Contains("invite: [Invite-Button: Invite]", Scene.Show());
 		TestScene.Play("tap Invite-Button");
-		string show = Until("(reward in countdown)");
+		string show = TestScene.Until("(reward in countdown)");
 		Assert.Equal(coins + 200, Coins);
 		Assert.Contains("Reward 200 coins!", show);
 		Assert.Contains("invite: [Invite-Button: 23:59:", show);
@@ -135,7 +124,7 @@ public class SocialTests {
 		TestScene.Play("tap Share-Button");
 		Assert.Contains("share: Share to your facebook to get free coins.  reward 500 coins", Scene.Show());
 		TestScene.Play("tap SharePost-Button");
-		string show = Until("share: Share to your facebook.  [SharePost-Button]");
+		string show = TestScene.Until("share: Share to your facebook.  [SharePost-Button]");
 		Assert.Equal(coins + 500, Coins);
 		Assert.Contains("Post complete. Reward 500 coins!", show);
 
@@ -150,7 +139,7 @@ public class SocialTests {
 		Connect();
 		Assert.False(ShareManager.GetInstance().IsFreeContinue);
 		TestScene.Play("tap DailyShare-Button");
-		Until("you can continue your game free now");
+		TestScene.Until("you can continue your game free now");
 		Assert.True(ShareManager.GetInstance().IsFreeContinue);
 		Assert.False(ShareManager.GetInstance().IsShareReady);
 	}
@@ -159,7 +148,7 @@ public class SocialTests {
 	public void GivingALifeSpendsOneOnlyWhenSent() {
 		TestScene.Start();
 		Connect();
-		Until("Bea Chen Help! I need a life!");
+		TestScene.Until("Bea Chen Help! I need a life!");
 		Assert.Equal(5, Lives);
 		TestScene.Play("tap GiveLife-Button", "frames 5");
 		Assert.Equal(4, Lives);
@@ -179,7 +168,7 @@ public class SocialTests {
 		EditAccounts(db => db["requests"].AsArray().RemoveAt(0));
 		LifeManager.GetInstance().UseLife();
 		Connect();
-		Until("Carl Diaz gives you a life!");
+		TestScene.Until("Carl Diaz gives you a life!");
 		Assert.Equal(5, Lives);
 		Assert.Empty(Load(FBStandIn.AccountsFile)["requests"].AsArray());
 	}
@@ -200,7 +189,7 @@ public class SocialTests {
 
 		PlayerPrefs.SetString("ParseLastUpdateDatetimeRecord", DateTime.Now.AddMinutes(-11).ToString());
 		Restart();
-		Until("Bea at Stage12 (picture)");
+		TestScene.Until("Bea at Stage12 (picture)");
 		FacebookLeaderboardPannel.GetInstance().NotifyStageFinished(1);
 		Eventually(() => (int)ParseRow(Me)["level1"] == 900);
 		Assert.Single(Load(ParseStandIn.DataFile)["JQSScore"].AsArray().OfType<JsonObject>(), r => (string)r["facebookId"] == Me);
@@ -216,11 +205,11 @@ public class SocialTests {
 
 		// Within ten minutes the scores kept on the device are shown.
 		Restart();
-		Until("Bea at Stage12 (picture)");
+		TestScene.Until("Bea at Stage12 (picture)");
 
 		PlayerPrefs.SetString("ParseLastRetrieveDatetimeRecord", DateTime.Now.AddMinutes(-11).ToString());
 		Restart();
-		Until("Bea at Stage13 (picture)");
+		TestScene.Until("Bea at Stage13 (picture)");
 	}
 
 	[Fact]

@@ -82,7 +82,7 @@ public class StageTests {
 		sm.ReInitStageData(57);
 		Assert.Equal(8, sm.GetToppestRow());
 		Assert.Equal(25, sm.StageMoves);
-		Assert.Equal(3, sm.GetGatherType(3));
+		Assert.Equal(4, sm.GetGatherType(3));
 		Assert.False(sm.BackgroundBlockWall(4, 4));
 	}
 

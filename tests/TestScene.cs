@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -28,5 +29,16 @@ public static class TestScene {
 			Host.Frames(2);
 		}
 		return last;
+	}
+
+	// Frames pass (the services answer through the frame loop or worker threads) until the screen shows the text.
+	public static string Until(string text) {
+		string show = "";
+		for(int i = 0; i < 400 && !(show = Scene.Show()).Contains(text); i++) {
+			Host.Frame();
+			Thread.Sleep(2);
+		}
+		Assert.Contains(text, show);
+		return show;
 	}
 }
