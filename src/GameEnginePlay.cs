@@ -814,6 +814,11 @@ public partial class GameEngine : MonoBehaviour {
 		if(HaveMovingCubes() || HaveDestroyingCubes() || birthQueue.Count > 0) {
 			return;
 		}
+		// A cell under a fixed cube whose slide source was still busy is filled now.
+		CheckEmptyCubeAll();
+		if(HaveMovingCubes() || birthQueue.Count > 0) {
+			return;
+		}
 		if(CheckDisappearAll()) {
 			scoreFactor ++;
 			if(HaveDestroyingCubes() || HaveMovingCubes()) {

@@ -140,6 +140,24 @@ public class PowerTests {
 	}
 
 	[Fact]
+	public void CellUnderAChainTakesACubeFromBesideOnceItIsRefilled() {
+		Play(3);
+		TestScene.Play("tap Prop3-Button");
+		TapCube(6, 2);
+		// The bomb empties (5,2) under the chain and both cells it takes a cube from.
+		Host.Frames(75);
+		Assert.Null(GameEngine.GetInstance().CubeAtCell(5, 2));
+		int score = GameView.GetInstance().Score;
+		for(int i = 0; i < 300 && GameEngine.GetInstance().CubeAtCell(5, 2) == null; i++) {
+			Host.Frame();
+		}
+		// Filled once they are, before any match the refill made starts to clear.
+		Assert.NotNull(GameEngine.GetInstance().CubeAtCell(5, 2));
+		Assert.False(GameEngine.GetInstance().DestroyingCubes);
+		Assert.Equal(score, GameView.GetInstance().Score);
+	}
+
+	[Fact]
 	public void TimePropAddsSixtySeconds() {
 		Play(2);
 		int before = Seconds(GameClock.GetInstance().timeLabel.text);
