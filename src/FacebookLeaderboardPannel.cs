@@ -118,17 +118,15 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 
 			_inviteEnable = false;
 			// Hours, minutes and seconds since the last invite drive a countdown to the 24-hour
-			// mark. For example, 1h30m15s elapsed gives 1, 90 and 5415, so h=22, m=29, s=45 and
-			// the label shows "22:29:45".
+			// mark. For example, 1h30m15s elapsed gives 1, 90 and 5415, so h=22, m=29, s=44 and
+			// the label shows "22:29:44".
 			int seconds = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalHours);
 			int secondsMinutes = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalMinutes); 
 			int secondsSeconds = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalSeconds); 
 				
 			int h = 23 - seconds % 24;
 			int m = 59 - secondsMinutes % 60;
-			// The seconds field counts from 60 down to 1 rather than 59 to 0, so a whole-minute
-			// remainder shows as "60".
-			int s = 60 - secondsSeconds % 60;
+			int s = 59 - secondsSeconds % 60;
 			inviteRewardButtonLabel.text = h.ToString("00") + ":" + m.ToString("00") + ":" + s.ToString("00");
 			_inviteLabelText = inviteRewardButtonLabel.text;
 		}
@@ -347,7 +345,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 			return ;
 		}
 		
-		for(int i=0; i<gRequestItems.Count; i++)
+		while( gRequestItems.Count > 0 )
 		{
      		Debug.Log( "CheckPendingAppRequest  LOOP  requestItems count=" + gRequestItems.Count );
 			// Always reads the head of the list. Each handled or skipped item is removed with
@@ -1046,8 +1044,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 					UserRewardManager.GetInstance().FacebookLoginRewarded = true;
 
 					UserManager.GetInstance().AddCorns ( 1000 );
-					// The analytics call reports 70, not the 1000 coins granted.
-					Umeng.GA.Bonus( 70, Umeng.GA.BonusSource.Source4);
+					Umeng.GA.Bonus( 1000, Umeng.GA.BonusSource.Source4);
 
                     MessageWindow.GetInstance().ShowWarning("Facebook connection established! Now your game process is sync with your facebook account! Reward 1000 coins!");
 					

@@ -174,6 +174,18 @@ public class SocialTests {
 	}
 
 	[Fact]
+	public void ARequestOfAnotherAppIsSkippedForTheNext() {
+		TestScene.Start();
+		EditAccounts(db => db["requests"][0]["application"] = "200000000000009");
+		LifeManager.GetInstance().UseLife();
+		LifeManager.GetInstance().UseLife();
+		Connect();
+		TestScene.Until("Carl Diaz gives you a life!");
+		Assert.Equal(4, Lives);
+		Assert.DoesNotContain(Load(FBStandIn.AccountsFile)["requests"].AsArray(), r => (string)r["from"] == Carl);
+	}
+
+	[Fact]
 	public void ScoresGoUpAtMostOnceInTenMinutes() {
 		TestScene.Start();
 		Connect();
