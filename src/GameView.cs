@@ -89,6 +89,7 @@ public class GameView : MonoBehaviour {
 			return;
 		}
 		_finished = true;
+		LifeManager.GetInstance().UseLife();
 		ShowResult(title);
 	}
 

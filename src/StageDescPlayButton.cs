@@ -7,6 +7,10 @@ public class StageDescPlayButton : MonoBehaviour {
 
 	void OnClick() {
 		MusicManager.GetInstance().PlayButtonClickSound();
+		if(LifeManager.GetInstance().CurrentLives <= 0) {
+			MessageWindow.GetInstance().ShowWarning("No life left! Buy a life or ask a friend for one.");
+			return;
+		}
 
 		int stage = MainView.GetInstance().SelectedStage;
 		UserManager.GetInstance().Stage = stage;

@@ -32,6 +32,20 @@ public class PlayerTests {
 	}
 
 	[Fact]
+	public void ALostStageCostsALifeAndPlayNeedsOne() {
+		TestScene.Start();
+		PlayAndPause();
+		Assert.Contains("lives: 4/5", TestScene.Play("tap PauseBack-Button", "show"));
+
+		for(int i = 0; i < 4; i++) {
+			LifeManager.GetInstance().UseLife();
+		}
+		string show = TestScene.Play("tap ResultOK-Button", "tap Stage1", "tap Play-Button", "frames 60", "show");
+		Assert.Contains("view: map", show);
+		Assert.Contains("window WarningWindow: No life left!", show);
+	}
+
+	[Fact]
 	public void PauseRestartCosts500() {
 		TestScene.Start();
 		PlayAndPause();
