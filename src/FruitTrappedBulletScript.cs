@@ -28,8 +28,6 @@ public class FruitTrappedBulletScript : MonoBehaviour {
 		GameCube cube = _target.GetComponent(typeof(GameCube)) as GameCube;
 		if(cube != null && cube.Trapped) {
 			cube.TrappedCredit += 1;
-			// The rescue count shows a fruit freed by this credit.
-			GameTopBannerView.GetInstance().UpdateTargetObj();
 		}
 	}
 }

@@ -67,6 +67,7 @@ public class GameBottomViewBanner : MonoBehaviour {
 		switch(propId) {
 		case PROP_CHUI:
 			_chuiPressed = false;
+			GameEngine.GetInstance().ResetScoreFactor();
 			Umeng.GA.Use("Hammer", 1, 0);
 			break;
 		case PROP_TIME:
@@ -74,6 +75,7 @@ public class GameBottomViewBanner : MonoBehaviour {
 			break;
 		case PROP_BOMB:
 			_bombPressed = false;
+			GameEngine.GetInstance().ResetScoreFactor();
 			Umeng.GA.Use("Bomb", 1, 0);
 			break;
 		}

@@ -764,6 +764,7 @@ public class GameCube : MonoBehaviour {
 
                 DestroyMe();
                 StageManager.GetInstance().RescueNum += 1;
+                GameTopBannerView.GetInstance().UpdateTargetObj();
                 if (StageManager.GetInstance().CheckVictory()) {
                     GameEngine.GetInstance().GameVictoryPending();
                 }

@@ -363,6 +363,15 @@ public partial class GameEngine : MonoBehaviour {
 		return _gamePause;
 	}
 
+	public bool IsGameVictoryPending() {
+		return _gamePendingV;
+	}
+
+	// A tapped power cube or a prop scores from x1, as a swap does.
+	public void ResetScoreFactor() {
+		scoreFactor = 1;
+	}
+
 	/// <summary>
 	/// The stage's targets are met: the clock stops and Update reports the victory once the board is still.
 	/// </summary>
@@ -618,6 +627,10 @@ public partial class GameEngine : MonoBehaviour {
 		GameCube gc = cube.GetComponent(typeof(GameCube)) as GameCube;
 		if(flag) {
 			GameView.GetInstance().AddScore(gc.FruitScore * scoreFactor);
+			// A diamond taken (a gathered one comes with false) lets the next one be born.
+			if(gc.IsDiamondCube()) {
+				CurrentDiamondNum--;
+			}
 		}
 		// A power cube fires when it is destroyed.
 		if(gc.IsPowerCube()) {
@@ -1490,6 +1503,7 @@ public partial class GameEngine : MonoBehaviour {
 		if((pos - _clickStart).magnitude >= 4f) {
 			return false;
 		}
+		scoreFactor = 1;
 		gc.InvokePower();
 		return true;
 	}

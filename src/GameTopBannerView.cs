@@ -70,6 +70,6 @@ public class GameTopBannerView : MonoBehaviour {
 			return;
 		}
 		icon.spriteName = StageTargetObj.TargetSpriteName(StageManager.GetInstance().GetGatherType(slot));
-		label.text = StageManager.GetInstance().GetGatheredNum(slot) + "/" + target;
+		label.text = Mathf.Min(StageManager.GetInstance().GetGatheredNum(slot), target) + "/" + target;
 	}
 }

@@ -3,8 +3,8 @@ using UnityEngine;
 public class PauseButton : MonoBehaviour {
 	void OnClick ()
 	{
-		// Already paused (the time-out window is open): nothing to do.
-		if(GameEngine.GetInstance().IsGamePause()){
+		// Already paused (the time-out window is open), or the stage is won: nothing to do.
+		if(GameEngine.GetInstance().IsGamePause() || GameEngine.GetInstance().IsGameVictoryPending()){
 			return;
 		}
 		MusicManager.GetInstance().PlayButtonClickSound();

@@ -125,20 +125,23 @@ public class GameTests {
 		Assert.Equal(20, Moves());
 	}
 
+	// A board whose swipe of (2,3) right clears again as cubes fall.
+	static readonly int[,] FallingIntoLines = {
+		{5, 4, 3, 2, 5, 3, 2, 4},
+		{4, 3, 4, 5, 2, 5, 5, 1},
+		{1, 3, 3, 2, 5, 5, 4, 4},
+		{4, 4, 1, 5, 3, 4, 1, 5},
+		{3, 2, 4, 1, 4, 5, 1, 3},
+		{1, 4, 2, 3, 1, 5, 2, 4},
+		{5, 3, 3, 4, 5, 2, 4, 1},
+		{1, 2, 4, 4, 1, 5, 3, 2},
+		{5, 5, 1, 2, 4, 2, 4, 1}
+	};
+
 	[Fact]
 	public void CubesFallingIntoALineClearAgainForMoreScore() {
 		StartStage1();
-		Arrange(new int[,] {
-			{5, 4, 3, 2, 5, 3, 2, 4},
-			{4, 3, 4, 5, 2, 5, 5, 1},
-			{1, 3, 3, 2, 5, 5, 4, 4},
-			{4, 4, 1, 5, 3, 4, 1, 5},
-			{3, 2, 4, 1, 4, 5, 1, 3},
-			{1, 4, 2, 3, 1, 5, 2, 4},
-			{5, 3, 3, 4, 5, 2, 4, 1},
-			{1, 2, 4, 4, 1, 5, 3, 2},
-			{5, 5, 1, 2, 4, 2, 4, 1}
-		});
+		Arrange(FallingIntoLines);
 
 		// The 5 swapped in makes a column of three; what falls then lines up 3 3 3 and 4 4 4.
 		TestScene.Play("swipe 2 3 right");
@@ -149,6 +152,32 @@ public class GameTests {
 		// 3 cubes at 200, then 6 at twice that.
 		Assert.True(Score() >= 600 + 6 * 400, "score " + Score());
 		Assert.Equal(19, Moves());
+	}
+
+	[Fact]
+	public void AHammerAfterACascadeScoresFromTimesOne() {
+		// Stage 12 gathers 15 of each fruit: the cascade can't win it.
+		TestScene.Start();
+		StageManager.SaveStageScore(11, 1);
+		TestScene.Play("tap Stage12", "tap Play-Button");
+		Host.Frames(200);
+		Arrange(FallingIntoLines);
+		TestScene.Play("swipe 2 3 right");
+		// The cascades go on while the score still rises.
+		int score;
+		do {
+			score = Score();
+			Host.Frames(100);
+		} while(Score() != score);
+		int y = 0;
+		while(Cube(0, y).IsPowerCube()) {
+			y++;
+		}
+		TestScene.Play("tap Prop1-Button", "tap 0 " + y);
+		for(int i = 0; i < 60 && Score() == score; i++) {
+			Host.Frame();
+		}
+		Assert.Equal(score + 200, Score());
 	}
 
 	[Fact]

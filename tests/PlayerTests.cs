@@ -46,6 +46,16 @@ public class PlayerTests {
 	}
 
 	[Fact]
+	public void PauseDoesNothingOnceTheStageIsWon() {
+		TestScene.Start();
+		TestScene.Play("tap Stage1", "tap Play-Button", "frames 60");
+		GameEngine.GetInstance().GameVictoryPending();
+		string show = TestScene.Play("tap Pause-Button", "show");
+		Assert.DoesNotContain("window PausePanel", show);
+		Assert.False(GameEngine.GetInstance().IsGamePause());
+	}
+
+	[Fact]
 	public void PauseRestartCosts500() {
 		TestScene.Start();
 		PlayAndPause();

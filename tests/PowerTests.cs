@@ -113,6 +113,38 @@ public class PowerTests {
 		Assert.Equal(3, UmengStandIn.Events.Count(e => e.Name == "Use Hammer"));
 	}
 
+	static GameCube Diamond() {
+		return Host.Objects().Where(go => go.activeInHierarchy).Select(go => go.GetComponent(typeof(GameCube)) as GameCube)
+			.FirstOrDefault(c => c != null && c.IsDiamondCube() && !c.IsDestroying());
+	}
+
+	// Frames pass until the board is still and the cell holds a cube again.
+	static GameCube StillAt(int x, int y) {
+		Settle();
+		for(int i = 0; i < 600 && Cube(x, y) == null; i++) {
+			Host.Frame();
+			Settle();
+		}
+		return Cube(x, y);
+	}
+
+	[Fact]
+	public void ADiamondTakenByTheHammerIsBornAgain() {
+		Play(4);
+		GameCube diamond = Diamond();
+		TestScene.Play("tap Prop1-Button");
+		TapCube(diamond.GetCOX(), diamond.GetCOY());
+		Host.Frames(30);
+		Assert.True(diamond == null);
+		// A cube is born in each column in turn; one of them is the next diamond.
+		for(int y = 0; y < 8 && StillAt(8, y) != null && Diamond() == null; y++) {
+			TestScene.Play("tap Prop1-Button");
+			TapCube(8, y);
+			Host.Frames(30);
+		}
+		Assert.NotNull(Diamond());
+	}
+
 	[Fact]
 	public void RowPowerTakesOneLayerOfEachChainOnItsWay() {
 		Play(3);
@@ -185,7 +217,8 @@ public class PowerTests {
 		// Stage 1's fixed board: row 1 reads 1 4 1 1, so the 1 swiped right makes a line of three.
 		Commands.Run("swipe 1 0 right");
 		Host.Frames(120);
-		Assert.Equal(3, StageManager.GetInstance().GetGatheredNum(1));
+		// A cascade of the cubes born after it may gather more; the banner shows the target met.
+		Assert.True(StageManager.GetInstance().GetGatheredNum(1) >= 3);
 		Assert.Contains("Fruit1Gather 3/3", Scene.Show());
 	}
 

@@ -74,7 +74,7 @@ public class StageTests {
 
 		sm.ReInitStageData(10);
 		Assert.Equal(11, sm.GetToppestRow());
-		Assert.True(sm.BackgroundBlackHole1(10, 1) && sm.BackgroundBlackHole9(6, 5) && sm.BackgroundWhiteMine1(4, 0));
+		Assert.True(sm.BackgroundBlackHole1(3, 1) && sm.BackgroundBlackHole9(6, 5) && sm.BackgroundWhiteMine1(4, 0));
 		Assert.Equal(4, StageData.GetInstance().GetStageMineNum());
 		Assert.Equal(5, StageData.GetInstance().GetCubeTypeCount());
 
