@@ -154,14 +154,18 @@ public class GameTests {
 		Assert.Equal(19, Moves());
 	}
 
-	[Fact]
-	public void AHammerAfterACascadeScoresFromTimesOne() {
-		// Stage 12 gathers 15 of each fruit: the cascade can't win it.
+	// Stage 12 gathers 15 of each fruit: the cascades can't win it.
+	static void StartStage12() {
 		TestScene.Start();
 		StageManager.SaveStageScore(11, 1);
 		TestScene.Play("tap Stage12", "tap Play-Button");
 		Host.Frames(200);
 		Arrange(FallingIntoLines);
+	}
+
+	[Fact]
+	public void AHammerAfterACascadeScoresFromTimesOne() {
+		StartStage12();
 		TestScene.Play("swipe 2 3 right");
 		// The cascades go on while the score still rises.
 		int score;
@@ -197,6 +201,13 @@ public class GameTests {
 		Assert.Equal(20, Moves());
 	}
 
+	// Frames pass until the stage's result shows: the end bonus and the cascades before it run a varying number of frames.
+	static void UntilResult() {
+		for(int i = 0; i < 20000 && !GameView.GetInstance().resultWindow.activeSelf; i++) {
+			Host.Frame();
+		}
+	}
+
 	[Fact]
 	public void MeetingTheTargetsWinsTheStageAndSavesItsScore() {
 		StartStage1();
@@ -209,7 +220,7 @@ public class GameTests {
 		Arrange(board);
 
 		TestScene.Play("swipe 0 2 right");
-		Host.Frames(5000);
+		UntilResult();
 
 		string shown = Scene.Show();
 		Assert.Contains("result: Stage clear!  Stage 1  Score " + Score(), shown);
@@ -224,17 +235,17 @@ public class GameTests {
 
 	[Fact]
 	public void TheLastMoveWithoutTheTargetsLosesTheStage() {
-		StartStage1();
+		StartStage12();
 		StageManager.GetInstance().StageMoves = 1;
 
 		TestScene.Play("swipe 2 3 right");
-		Host.Frames(400);
+		UntilResult();
 
 		string shown = Scene.Show();
 		Assert.Contains("moves 0", shown);
-		Assert.Contains("result: Stage failed  Stage 1", shown);
-		Assert.Equal(0, StageManager.StageScore(1));
-		Assert.Equal(0, StageManager.HighestStage);
+		Assert.Contains("result: Stage failed  Stage 12", shown);
+		Assert.Equal(0, StageManager.StageScore(12));
+		Assert.Equal(11, StageManager.HighestStage);
 
 		TestScene.Play("tap ResultOK-Button");
 		Assert.Contains("view: map", Scene.Show());

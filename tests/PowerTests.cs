@@ -138,10 +138,17 @@ public class PowerTests {
 		Assert.True(diamond == null);
 		// A cube is born in each column in turn; one of them is the next diamond.
 		for(int y = 0; y < 8 && StillAt(8, y) != null && Diamond() == null; y++) {
+			// A power cube made since the last swipe lives through the hammer: the cube under it goes instead.
+			int x = 8;
+			while(Cube(x, y).IsPowerCube()) {
+				x--;
+			}
 			TestScene.Play("tap Prop1-Button");
-			TapCube(8, y);
+			TapCube(x, y);
 			Host.Frames(30);
 		}
+		// The last column's cube may still be on its way.
+		StillAt(8, 7);
 		Assert.NotNull(Diamond());
 	}
 
@@ -259,6 +266,8 @@ public class PowerTests {
 		// Credits from fruits of its type may still arrive; the bomb's hit is the one step of 5 or more.
 		// Trapped fruits fall like others: the bomb goes where it is now.
 		Settle();
+		// Fruits of its type may have brought it near its rescue, which would end the trap before the hit's 1.
+		trapped.TargetTrappedCredit = trapped.TrappedCredit + 10;
 		TestScene.Play("tap Prop3-Button");
 		TapCube(trapped.GetCOX(), trapped.GetCOY());
 		int step = 0;

@@ -14,6 +14,8 @@ public static class TestScene {
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Settings.Apply(dir);
 		Host.Quiet = true;
+		// The Parse stand-in answers on worker threads: on two cores the pool would add them too slowly for Until.
+		ThreadPool.SetMinThreads(8, 8);
 		AdsStandIn.Reset();
 		GoogleIABStandIn.Reset();
 		UmengStandIn.Events.Clear();
