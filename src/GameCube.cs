@@ -788,7 +788,6 @@ public class GameCube : MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
         _moveSpeed = GameEngine.GetInstance().GetCubeMoveSpeed();
-		_pendingDestroy = false;
 		_pendingFall = false;
 		_falling = false;
 		_destroying = false;
