@@ -25,6 +25,7 @@ public class AdBannerManager : MonoBehaviour
 #if UNITY_ANDROID
 	string admobBannerId = "YOUR_ADMOB_BANNER_UNIT_ID";
 	string admobInterstitialId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
+#endif
 
 	bool userAdmob = true;
 	private const int INTERSTITIAL_TYPE_CB = 1;
@@ -32,7 +33,6 @@ public class AdBannerManager : MonoBehaviour
 	private const int INTERSTITIAL_TYPE_ADMOB = 3;
 	private const int INTERSTITIAL_TYPE_MAX = 4;
 	private int interstitialNextType = INTERSTITIAL_TYPE_CB; 
-#endif
 
 	// Use this for initialization
 	void Awake ()
@@ -134,8 +134,10 @@ public class AdBannerManager : MonoBehaviour
 		PlayerPrefs.Save ();
 		
 		if (useriAD) {
+		#if UNITY_ANDROID
 		} else if(userAdmob && bannerView != null) {
 			bannerView.Hide ();
+		#endif
 		}
 	}
 
@@ -146,8 +148,10 @@ public class AdBannerManager : MonoBehaviour
 		PlayerPrefs.Save ();
 
 		if (useriAD) {
+		#if UNITY_ANDROID
 		} else if(userAdmob && bannerView != null) {
 			bannerView.Show ();
+		#endif
 		}
 	}
 

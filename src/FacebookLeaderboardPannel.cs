@@ -243,19 +243,19 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 			// A date far in the past makes the first invite and share count as more than 24 hours
 			// old, so both are rewardable on a fresh install.
 			_lastInviteTime = new DateTime(2000, 1, 1);
-		}else
+		}else if(!DateTime.TryParse(lastInviteRecord, out _lastInviteTime))
 		{
-			// Throws FormatException if the stored text can't be parsed.
-			_lastInviteTime = DateTime.Parse(lastInviteRecord);
+			// Text written under another locale reads as no record.
+			_lastInviteTime = new DateTime(2000, 1, 1);
 		}
 
 		lastInviteRecord = PlayerPrefs.GetString(LAST_SHARE_TIME_RECORD, string.Empty);
 		if(lastInviteRecord.Equals( string.Empty))
 		{
 			_lastShareTime = new DateTime(2000, 1, 1);
-		}else
+		}else if(!DateTime.TryParse(lastInviteRecord, out _lastShareTime))
 		{
-			_lastShareTime = DateTime.Parse(lastInviteRecord);
+			_lastShareTime = new DateTime(2000, 1, 1);
 		}
 		
 		gRequestItems = new ArrayList();
@@ -383,7 +383,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 												                  1);
 				
 				// remove request data
-				RemoveRequestId( _from["id"].ToString() );
+				RemoveRequestId( _request["id"].ToString() );
 				gRequestItems.RemoveAt( 0 );
 				// Deleting on the server stops the same request from appearing again on the next
 				// fetch.
@@ -509,7 +509,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 		
 		if( result.ContainsKey("application") )
 		{
-			Dictionary<string,object> _application = result["from"] as Dictionary<string,object>;
+			Dictionary<string,object> _application = result["application"] as Dictionary<string,object>;
 			if( _application.ContainsKey( "id" ) )
 			{
      			Debug.Log( "ParseAppRequestResult  found a application id" );
@@ -632,9 +632,8 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 			if(dTimeNow.Subtract( _lastInviteTime ).TotalHours >= 24)
         	{
 				_lastInviteTime = dTimeNow;
-				// Stored with DateTime.ToString, which Start reads back with DateTime.Parse. Both
-				// use the current culture, so the round trip depends on it not changing between
-				// runs.
+				// Stored with DateTime.ToString, which Start reads back with DateTime.TryParse. Both
+				// use the current culture; after a change of locale the record reads as none.
 				PlayerPrefs.SetString(LAST_INVITE_TIME_RECORD, _lastInviteTime.ToString());
     			PlayerPrefs.Save();
 				
@@ -974,9 +973,11 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 	{
      	Debug.Log( "DailyShareCallback  enter  result=" + response.Text );
 		
-		// This callback only checks that the raw text contains "id" and does not parse the JSON.
-		// The daily limit is kept by ShareManager, not by _lastShareTime.
-		if(response.Text.Contains("id"))
+		Dictionary<string,object> result = MiniJSON.Json.Deserialize(response.Text) as Dictionary<string,object>;
+
+		// A post id in the response marks a completed share. The daily limit is kept by
+		// ShareManager, not by _lastShareTime.
+		if(result != null && result.ContainsKey("id"))
 		{
 			Debug.Log( "DailyShareCallback  succeed  " );
 			if(ShareManager.GetInstance().IsShareReady == true)
@@ -1143,6 +1144,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 		        // On a download error the player keeps whatever texture was set before.
 		        FacebookPlayer.GetInstance().SetPlayerTexture( www.texture );
 			}
+			www.Dispose();
         }
     }
 

@@ -369,7 +369,8 @@ public class GameCube : MonoBehaviour {
                                         "easetype", iTween.EaseType.linear, 
                                         "islocal", true,
                                         "onComplete", "BlackHoleJewelsMoveComplete",
-                                        "onCompleteTarget", this.gameObject
+                                        "onCompleteTarget", this.gameObject,
+                                        "onCompleteParams", _caseBulletSprite.gameObject
                                     ));
 
         if (UserManager.GetInstance().Stage == 101) {
@@ -385,8 +386,8 @@ public class GameCube : MonoBehaviour {
     /// Called by iTween when the jewel arrives. Each jewel shrinks the hole by one. At 0 the count
     /// label is hidden and the tile switches to the closed type 64.
     /// </summary>
-    private void BlackHoleJewelsMoveComplete() {
-        Object.Destroy(_caseBulletSprite.gameObject);
+    private void BlackHoleJewelsMoveComplete(GameObject bullet) {
+        Object.Destroy(bullet);
         _caseBulletSprite = null;
 
         if (UserManager.GetInstance().Stage == 101) {
@@ -439,7 +440,8 @@ public class GameCube : MonoBehaviour {
                           "easetype", iTween.EaseType.linear,
                           "islocal", true,
                           "onComplete", "LockKeyMoveComplete",
-                          "onCompleteTarget", this.gameObject
+                          "onCompleteTarget", this.gameObject,
+                          "onCompleteParams", _caseBulletSprite.gameObject
                       ));
 
         if (UserManager.GetInstance().Stage == 91) {
@@ -454,8 +456,8 @@ public class GameCube : MonoBehaviour {
     /// Called by iTween when the key arrives. The lock is removed, the background is cleared and
     /// the engine is told that the cell is no longer chained.
     /// </summary>
-    private void LockKeyMoveComplete() {
-        Object.Destroy(_caseBulletSprite.gameObject);
+    private void LockKeyMoveComplete(GameObject bullet) {
+        Object.Destroy(bullet);
         _caseBulletSprite = null;
 
         GameObject rockObj = Instantiate(DestroyRockEffectPrefab) as GameObject;
@@ -517,7 +519,8 @@ public class GameCube : MonoBehaviour {
                                         "easetype", iTween.EaseType.linear, 
                                         "islocal", true,
                                         "onComplete", "CaseJewelsMoveComplete",
-                                        "onCompleteTarget", this.gameObject
+                                        "onCompleteTarget", this.gameObject,
+                                        "onCompleteParams", _caseBulletSprite.gameObject
                                     ));
 
         if (UserManager.GetInstance().Stage == 61) {
@@ -528,8 +531,8 @@ public class GameCube : MonoBehaviour {
         MusicManager.GetInstance().PlaySE(32, 100, 3);
     }
 
-    private void CaseJewelsMoveComplete() {
-        Object.Destroy(_caseBulletSprite.gameObject);
+    private void CaseJewelsMoveComplete(GameObject bullet) {
+        Object.Destroy(bullet);
         _caseBulletSprite = null;
 
         if (UserManager.GetInstance().Stage == 61) {
@@ -861,6 +864,8 @@ public class GameCube : MonoBehaviour {
             cubeLineOrigRotation = _cubeLine.transform.localRotation;
             _cubeLine.alpha = 0.01f;
         }
+        // Each direction turns the line from where it was made, not from the last direction.
+        _cubeLine.transform.localRotation = cubeLineOrigRotation;
     }
 
     private void DestroyCubeLine() {
@@ -3004,6 +3009,11 @@ public class GameCube : MonoBehaviour {
         if (_powerDestroyColum) {
             cps.PowerType = POWER_DESTROY_COLUM;
             _powerDestroyColum = false;
+        }
+
+        if (_powerDestroyCross) {
+            cps.PowerType = POWER_DESTROY_CROSS;
+            _powerDestroyCross = false;
         }
 
         if (_powerDestroyThisType) {

@@ -442,7 +442,7 @@ public partial class GameEngine : MonoBehaviour {
 						}
 						
 						// In egg-gathering stages type 4 is always generated as type 31.
-						if(StageManager.GetInstance().StageMode == GameEngine.GAME_BACKGROUND_SPLASH_GAP
+						if(StageManager.GetInstance().StageMode == StageManager.MODE_EGG
 						  || StageManager.GetInstance().IsGatherEgg()) {
 							if(type == 4) {
 								type = 31;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public partial class GameEngine : MonoBehaviour {
 
-	// Used as the stage mode of egg stages and as extra rows of delay in the lose animation.
+	// Extra rows of delay in the lose animation.
 	public const int GAME_BACKGROUND_SPLASH_GAP = 5;
 	private const float SPEED_FACTOR_ACC = 0.1f;
 	private const int INTERSTITIAL_GAP_FRAMES = 4;
@@ -1166,7 +1166,7 @@ public partial class GameEngine : MonoBehaviour {
 			type = 100;
 			_currentDiamondNum ++;
 		}
-		if((StageManager.GetInstance().StageMode == GAME_BACKGROUND_SPLASH_GAP || StageManager.GetInstance().IsGatherEgg()) && type == 4) {
+		if((StageManager.GetInstance().StageMode == StageManager.MODE_EGG || StageManager.GetInstance().IsGatherEgg()) && type == 4) {
 			type = 31;
 		}
 

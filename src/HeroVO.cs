@@ -201,7 +201,7 @@ public class HeroVO
         }
 
         if ( level >= sputteringFactorLevel ) {
-            return sputteringAmt + ( level - sputteringFactorLevel ) * sputteringFactor;
+            return Mathf.Min( 1f, sputteringAmt + ( level - sputteringFactorLevel ) * sputteringFactor );
         } else {
             return sputteringAmt;
         }

@@ -162,7 +162,7 @@ public class MapPanel : MonoBehaviour {
 	
 	public void UpdateAllStageStatus(){
 		// Stages above stageNum are skipped by the guard in UpdateStageStatus.
-		for(int i = 1; i < STAGE_NUM; i++){
+		for(int i = 1; i <= STAGE_NUM; i++){
 			UpdateStageStatus(i);
 		}
 	}

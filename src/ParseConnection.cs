@@ -69,6 +69,7 @@ public class ParseConnection : MonoBehaviour
     private bool _pendingSaveUpdateTime;
     private bool _pendingSaveRetrieveTime;
     private bool _pendingScoresLoaded;
+    private bool _pendingScoresFailed;
     private bool _pendingSetParseObjectId;
     
 
@@ -125,6 +126,12 @@ public class ParseConnection : MonoBehaviour
             UpdateMyScoresToLocal();
             FacebookLeaderboardPannel.GetInstance().NotifyScoresLoaded(true);
         }
+
+        if( _pendingScoresFailed )
+        {
+            _pendingScoresFailed = false;
+            FacebookLeaderboardPannel.GetInstance().NotifyScoresLoaded(false);
+        }
     }
     
     public static ParseConnection GetInstance()
@@ -134,7 +141,7 @@ public class ParseConnection : MonoBehaviour
     
     /// <summary>
     /// Resets the timestamps to the past default so the next upload and retrieve are not blocked by
-    /// the time gap.
+    /// the time gap, and forgets the row, so the next upload makes a new one.
     /// </summary>
     public void ClearPlayerRecord()
     {
@@ -145,6 +152,7 @@ public class ParseConnection : MonoBehaviour
         PlayerPrefs.SetString( PARSE_LAST_UPDATE_DATETIME_RECORD, _lastUpdateTime.ToString());
         _lastRetrieveTime = new DateTime(2000, 1, 1, 1, 1, 1);
         PlayerPrefs.SetString( PARSE_LAST_RETRIEVE_DATETIME_RECORD, _lastRetrieveTime.ToString());
+        _parseObjectId = string.Empty;
         PlayerPrefs.SetString( PARSE_OBJECT_ID_RECORD, string.Empty);
         
         PlayerPrefs.Save();
@@ -457,12 +465,12 @@ public class ParseConnection : MonoBehaviour
                     if (task.IsCanceled)
                     {
                         Debug.Log("TestUploadDataToServer   IsCanceled");
-                        FacebookLeaderboardPannel.GetInstance().NotifyScoresLoaded(false);
+                        _pendingScoresFailed = true;
                     }
                     else if (task.IsFaulted)
                     {
                         Debug.Log("TestUploadDataToServer   IsFaulted  exception=" + task.Exception);
-                        FacebookLeaderboardPannel.GetInstance().NotifyScoresLoaded(false);
+                        _pendingScoresFailed = true;
                     }
                     else
                     {
@@ -490,11 +498,11 @@ public class ParseConnection : MonoBehaviour
                             }
                             loaded.Add(stageScore);
                         }
-                        friendsScore = loaded;
 
                         //write to local area
                         // The text before its flag: Update may run between the two lines.
-                        _pendingSaveScoresJsonString = Json.Serialize(friendsScore);
+                        _pendingSaveScoresJsonString = Json.Serialize(loaded);
+                        friendsScore = loaded;
                         _pendingSaveScoresJsonTxt = true;
                         _pendingSaveRetrieveTime = true;
                         _pendingScoresLoaded = true;

@@ -26,7 +26,7 @@ public class StageDescPanel : MonoBehaviour {
 			modeLabel.text = "Bring down the diamonds";
 		} else if(sm.StageMode == StageManager.MODE_PIG) {
 			modeLabel.text = "Catch the pigs";
-		} else if(sm.StageMode == GameEngine.GAME_BACKGROUND_SPLASH_GAP) {
+		} else if(sm.StageMode == StageManager.MODE_EGG) {
 			modeLabel.text = "Hatch the eggs";
 		} else if(sm.GetGatherTarget(1) == 0 && sm.GetRescueTarget() > 0) {
 			modeLabel.text = "Free the trapped fruit";

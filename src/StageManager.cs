@@ -11,6 +11,7 @@ public class StageManager {
 	public const int MODE_GATHER = 3;
 	public const int MODE_DIAMOND = 4;
 	public const int MODE_PIG = 12;
+	public const int MODE_EGG = 5;
 
 	public const int COLUMNS = 8;
 
@@ -101,7 +102,7 @@ public class StageManager {
 			_stageMode = MODE_PIG;
 			break;
 		case "eggs":
-			_stageMode = GameEngine.GAME_BACKGROUND_SPLASH_GAP;
+			_stageMode = MODE_EGG;
 			break;
 		default:
 			_stageMode = MODE_GATHER;

@@ -100,12 +100,15 @@ public class UserProfileImageManager : MonoBehaviour
         WWW www = new WWW ( url);
  		yield return www;
         Debug.Log("RequestProfileEx  www error == " + www.error);
-        // The result is saved even when an error was reported, as long as a texture object came
-        // back.
-        if (www.texture != null)
+        // Only a picture that came back without an error is saved.
+        if (www.error == null)
         {
-            SaveProfile( fid, www.texture);
+            // Each read of www.texture makes a new texture: read it once, and free it once saved.
+            Texture2D texture = www.texture;
+            SaveProfile( fid, texture);
+            Destroy(texture);
             FacebookLeaderboardPannel.GetInstance().NotifyFriendsProfileLoaded();
         }
+        www.Dispose();
     }
 }

@@ -246,6 +246,33 @@ public class PowerTests {
 		Assert.Equal(15, enemy.GetCubeType());
 	}
 
+	// The sprites on the cube itself: its number and the jewels flying into it.
+	static string[] Sprites(GameCube cube) {
+		return Enumerable.Range(0, cube.transform.childCount).Select(i => cube.transform.GetChild(i).GetComponent(typeof(UISprite)) as UISprite)
+			.Where(s => s != null).Select(s => s.spriteName).ToArray();
+	}
+
+	[Fact]
+	public void JewelsFlyingTogetherIntoACaseOrABlackHoleEachCount() {
+		Play(9);
+		GameCube box = Host.Objects().Select(go => go.GetComponent(typeof(GameCube)) as GameCube).First(c => c != null && c.IsCase());
+		box.CaseJewelMoveInStart(0, -100);
+		box.CaseJewelMoveInStart(100, 0);
+		Host.Frames(30);
+		Assert.Contains("+1", Sprites(box));
+		Assert.DoesNotContain(Sprites(box), s => s.EndsWith("Gather"));
+
+		Play(10);
+		GameCube hole = Host.Objects().Select(go => go.GetComponent(typeof(GameCube)) as GameCube).First(c => c != null && c.BlackHoleSize >= 2);
+		int size = hole.BlackHoleSize;
+		hole.BlackHoleJewelMoveInStart(0, -100, 1);
+		hole.BlackHoleJewelMoveInStart(100, 0, 2);
+		Host.Frames(30);
+		Assert.Equal(size - 2, hole.BlackHoleSize);
+		Assert.DoesNotContain(Sprites(hole), s => s.EndsWith("Gather"));
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void TrappedFruitTakesCreditsFromItsTypeAndFromPowers() {
 		Play(7);

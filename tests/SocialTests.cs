@@ -12,7 +12,7 @@ using Xunit;
 /// Alex for a life and Carl gives him one.
 /// </summary>
 public class SocialTests {
-	const string Me = "100000000000001", Bea = "100000000000002", Carl = "100000000000003", Eli = "100000000000005";
+	const string Me = "100000000000001", Bea = "100000000000002", Carl = "100000000000003", Eli = "100000000000005", Gus = "100000000000007";
 
 	static int Coins { get { return UserManager.GetInstance().Corns; } }
 	static int Lives { get { return LifeManager.GetInstance().CurrentLives; } }
@@ -99,6 +99,22 @@ public class SocialTests {
 	}
 
 	[Fact]
+	public void AFriendsPictureThatFailsIsNotKept() {
+		TestScene.Start();
+		// Gus has no picture to serve.
+		EditAccounts(db => {
+			db["accounts"].AsArray().Add(new JsonObject { ["id"] = Gus, ["first_name"] = "Gus", ["name"] = "Gus Hale", ["installed"] = false,
+				["friends"] = new JsonArray(Me) });
+			db["accounts"][0]["friends"].AsArray().Add(Gus);
+		});
+		Connect();
+		TestScene.Play("tap Leaderboard-Button");
+		string show = TestScene.Until("- Fay  (not playing yet) (picture)\n");
+		Assert.Contains("- Gus  (not playing yet)\n", show);
+		Assert.False(UserProfileImageManager.GetInstance().IsHaveProfile(Gus));
+	}
+
+	[Fact]
 	public void InvitePays100AFriendOnceADay() {
 		TestScene.Start();
 		Connect();
@@ -137,11 +153,32 @@ public class SocialTests {
 	public void DailyShareStartsAFreeContinue() {
 		TestScene.Start();
 		Connect();
+		// An error that has the letters "id" in it ("invalid") is no share.
+		string accounts = File.ReadAllText(FBStandIn.AccountsFile);
+		File.WriteAllText(FBStandIn.AccountsFile, "x");
+		TestScene.Play("tap DailyShare-Button");
+		TestScene.Until("Share failed.");
+		File.WriteAllText(FBStandIn.AccountsFile, accounts);
 		Assert.False(ShareManager.GetInstance().IsFreeContinue);
 		TestScene.Play("tap DailyShare-Button");
 		TestScene.Until("you can continue your game free now");
 		Assert.True(ShareManager.GetInstance().IsFreeContinue);
 		Assert.False(ShareManager.GetInstance().IsShareReady);
+	}
+
+	[Fact]
+	public void AShareTimeIsKeptWhenTheInviteTimeWasWrittenUnderAnotherLocale() {
+		TestScene.Start();
+		Connect();
+		TestScene.Play("tap Share-Button", "tap SharePost-Button");
+		TestScene.Until("share: Share to your facebook.  [SharePost-Button]");
+		// The invite time as a phone set to German writes it.
+		PlayerPrefs.SetString("LastInviteTimeRecord", "14.12.2026 21:00:00");
+		Restart();
+		TestScene.Until("Bea at Stage12 (picture)");
+		TestScene.Play("tap Leaderboard-Button", "tap Share-Button");
+		Assert.Contains("share: Share to your facebook.  [SharePost-Button]", Scene.Show());
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
@@ -205,6 +242,24 @@ public class SocialTests {
 		FacebookLeaderboardPannel.GetInstance().NotifyStageFinished(1);
 		Eventually(() => (int)ParseRow(Me)["level1"] == 900);
 		Assert.Single(Load(ParseStandIn.DataFile)["JQSScore"].AsArray().OfType<JsonObject>(), r => (string)r["facebookId"] == Me);
+	}
+
+	[Fact]
+	public void AfterTheRecordIsClearedTheNextAccountGetsARowOfItsOwn() {
+		TestScene.Start();
+		Connect();
+		Eventually(() => ParseRow(Me) != null);
+		ParseConnection.GetInstance().ClearPlayerRecord();
+		Logout();
+		FBStandIn.Account = Eli;
+		try {
+			TestScene.Play("tap FacebookConnect-Button");
+			TestScene.Until("connect button: Connected");
+			Eventually(() => ParseRow(Eli) != null);
+		} finally {
+			FBStandIn.Account = "";
+		}
+		Assert.NotNull(ParseRow(Me));
 	}
 
 	[Fact]

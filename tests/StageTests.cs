@@ -61,7 +61,7 @@ public class StageTests {
 		sm.ReInitStageData(5);
 		Assert.True(sm.StageMode == 12 && sm.IsGatherPig() && !sm.IsGatherEgg());
 		sm.ReInitStageData(6);
-		Assert.True(sm.StageMode == GameEngine.GAME_BACKGROUND_SPLASH_GAP && sm.IsGatherEgg());
+		Assert.True(sm.StageMode == StageManager.MODE_EGG && sm.IsGatherEgg());
 		Assert.True(sm.BackgroundChainKey(7, 2) && sm.BackgroundChainLock(3, 1));
 
 		sm.ReInitStageData(7);

@@ -84,6 +84,7 @@ namespace UnityEngine {
 		public const float Rad2Deg = (float)(180 / Math.PI);
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 	}

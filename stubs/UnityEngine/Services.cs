@@ -137,9 +137,9 @@ namespace UnityEngine {
 	}
 
 	/// <summary>A download: file:// URLs and URLs under a Host.UrlFolders prefix are read from this machine; done on a later frame.</summary>
-	public class WWW {
+	public class WWW : IDisposable {
 		readonly int startFrame;
-		readonly byte[] data = new byte[0];
+		byte[] data = new byte[0];
 		readonly string err;
 
 		public WWW(string url) {
@@ -170,6 +170,8 @@ namespace UnityEngine {
 				return t;
 			}
 		}
+		/// <summary>Lets the downloaded bytes go.</summary>
+		public void Dispose() { data = new byte[0]; }
 	}
 
 	public class Texture : Object {
