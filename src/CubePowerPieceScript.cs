@@ -11,7 +11,7 @@ public class CubePowerPieceScript: MonoBehaviour {
 
     const float scaleStep = 3f;
     const float alphaStep = 0.008f;
-    const int MAGIC_NUM = 500;
+    const int OUT_MARGIN = 500;
 
     const int FRAME_GAP = 4; //每几帧改变一次动画
     const float SCALE_STEP = 0.6f;
@@ -19,19 +19,19 @@ public class CubePowerPieceScript: MonoBehaviour {
     private int direction = DIRECT_UP; //1. top 2. down 3. left 4. right
     
     private UISprite _sprite;
-    private UISprite _sprite1;
+    private UISprite _animSprite;
     private int frameIndex;
 
     private Vector3 origBodyScale;
 
     void Start () {
         _sprite = (UISprite)transform.FindChild("CubePowerPiece").GetComponent(typeof(UISprite));
-        _sprite1 = (UISprite)transform.FindChild("powerPiece1").GetComponent(typeof(UISprite));
+        _animSprite = (UISprite)transform.FindChild("powerPiece1").GetComponent(typeof(UISprite));
         origBodyScale = _sprite.transform.localScale;
 
         _sprite.depth = 61;
         // The higher depth draws the animated sprite above the body.
-        _sprite1.depth = 62;
+        _animSprite.depth = 62;
 
         transform.localScale = new Vector3(1, 1, 1);
 	}
@@ -65,31 +65,31 @@ public class CubePowerPieceScript: MonoBehaviour {
             // Frames cycle 2, 1, 3, 1, one step every 4 frames, for 16 frames per loop.
             switch ((frameIndex/FRAME_GAP) % 4) {
                 case 0:
-                    _sprite1.spriteName = "powerPiece2";
+                    _animSprite.spriteName = "powerPiece2";
                     break;
                 case 1:
-                    _sprite1.spriteName = "powerPiece1";
+                    _animSprite.spriteName = "powerPiece1";
                     break;
                 case 2:
-                    _sprite1.spriteName = "powerPiece3";
+                    _animSprite.spriteName = "powerPiece3";
                     break;
                 case 3:
-                    _sprite1.spriteName = "powerPiece1";
+                    _animSprite.spriteName = "powerPiece1";
                     break;
             }
         }
 
         //当出界销毁
-        if (transform.localPosition.x < - MAGIC_NUM) {
+        if (transform.localPosition.x < - OUT_MARGIN) {
             Destroy(gameObject);
         }
-        if (transform.localPosition.x > GameEngine.GetInstance().tileWidth * GameEngine.GetInstance().colum + MAGIC_NUM) {
+        if (transform.localPosition.x > GameEngine.GetInstance().tileWidth * GameEngine.GetInstance().colum + OUT_MARGIN) {
             Destroy(gameObject);
         }
-        if (transform.localPosition.y < GameEngine.GetInstance().tileHeight * GameEngine.GetInstance().CurrentWindowStartRow - MAGIC_NUM) {
+        if (transform.localPosition.y < GameEngine.GetInstance().tileHeight * GameEngine.GetInstance().CurrentWindowStartRow - OUT_MARGIN) {
             Destroy(gameObject);
         }
-        if (transform.localPosition.y > GameEngine.GetInstance().tileHeight * GameEngine.GetInstance().row + MAGIC_NUM) {
+        if (transform.localPosition.y > GameEngine.GetInstance().tileHeight * GameEngine.GetInstance().row + OUT_MARGIN) {
             Destroy(gameObject);
         }
 
