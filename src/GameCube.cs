@@ -1161,7 +1161,7 @@ public class GameCube : MonoBehaviour {
 
         BackupSniffPos();
         _sniff = SNIFF_TYPE_DRAG_SWIPE;
-        sniffDragSwipMagicFlag = dLeft;
+        sniffDragSwipeToLeft = dLeft;
         sniffDragSwipeDirection = true;
         sniffDragSwipeWScaleAmt = 1;
         sniffDragSwipeScaleTimes = 1;
@@ -1271,7 +1271,7 @@ public class GameCube : MonoBehaviour {
     private float sniffStageJumpWScaleAmt = 1f;
     private int sniffStageJumpScaleTimes = 1;
     private bool sniffDragSwipLeft = true;
-    private bool sniffDragSwipMagicFlag = true;
+    private bool sniffDragSwipeToLeft = true;
     private bool sniffDragSwipeDirection = true;
     private float sniffDragSwipeWScaleAmt = 1f;
     private int sniffDragSwipeScaleTimes = 1;
@@ -1318,8 +1318,8 @@ public class GameCube : MonoBehaviour {
                     
                     // The destroy-scale branch computes its offset from the fall-jump amount, not
                     // from sniffDestroyScaleAmt.
-                    float usclDes = GameEngine.GetInstance().tileHeight * (1f - sniffFallJumpWScaleAmt);
-                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + usclDes, _sniffOriPosition.z);
+                    float destroyOffset = GameEngine.GetInstance().tileHeight * (1f - sniffFallJumpWScaleAmt);
+                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + destroyOffset, _sniffOriPosition.z);
                     break;
                 case SNIFF_TYPE_FALL_JUMP:
                     if (sniffFallJumpDirection) {
@@ -1367,8 +1367,8 @@ public class GameCube : MonoBehaviour {
                         }
                     }
                     
-                    float ussclF = GameEngine.GetInstance().tileHeight * (1f - sniffFallJumpWScaleAmt);
-                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + ussclF, _sniffOriPosition.z);
+                    float fallOffset = GameEngine.GetInstance().tileHeight * (1f - sniffFallJumpWScaleAmt);
+                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + fallOffset, _sniffOriPosition.z);
                     break;
                 case SNIFF_TYPE_SELECT_JUMP:
                     if (sniffSelectJumpDirection) {
@@ -1414,8 +1414,8 @@ public class GameCube : MonoBehaviour {
                         }
                     }
                     
-                    float ussclS = GameEngine.GetInstance().tileHeight * (1f - sniffSelectJumpWScaleAmt);
-                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + ussclS, _sniffOriPosition.z);
+                    float selectOffset = GameEngine.GetInstance().tileHeight * (1f - sniffSelectJumpWScaleAmt);
+                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + selectOffset, _sniffOriPosition.z);
                     break;
                 case SNIFF_TYPE_STAGE_JUMP:
                     if (sniffStageJumpDirection) {
@@ -1460,8 +1460,8 @@ public class GameCube : MonoBehaviour {
                                 break;
                         }
                     }
-                    float uscl = GameEngine.GetInstance().tileHeight * (1f - sniffStageJumpWScaleAmt);
-                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + uscl, _sniffOriPosition.z);
+                    float stageOffset = GameEngine.GetInstance().tileHeight * (1f - sniffStageJumpWScaleAmt);
+                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + stageOffset, _sniffOriPosition.z);
                     break;
                 case SNIFF_TYPE_DRAG_SWIPE:
                     if (sniffDragSwipeDirection) {
@@ -1481,7 +1481,7 @@ public class GameCube : MonoBehaviour {
                                 }
                                 break;
                         }
-                        transform.Rotate(new Vector3(0, 0, 1), sniffDragSwipMagicFlag ? 2 : -2);
+                        transform.Rotate(new Vector3(0, 0, 1), sniffDragSwipeToLeft ? 2 : -2);
                         
                     }else {
                         switch (sniffDragSwipeScaleTimes) {
@@ -1504,10 +1504,10 @@ public class GameCube : MonoBehaviour {
                                 }
                                 break;
                         }
-                        transform.Rotate(new Vector3(0, 0, 1), sniffDragSwipMagicFlag ? -2 : 2);
+                        transform.Rotate(new Vector3(0, 0, 1), sniffDragSwipeToLeft ? -2 : 2);
                     }
-                    float uscl2 = GameEngine.GetInstance().tileHeight * (1f - sniffDragSwipeWScaleAmt);
-                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + uscl2, _sniffOriPosition.z);
+                    float swipeOffset = GameEngine.GetInstance().tileHeight * (1f - sniffDragSwipeWScaleAmt);
+                    transform.localPosition = new Vector3(_sniffOriPosition.x, _sniffOriPosition.y + swipeOffset, _sniffOriPosition.z);
                     break;
                 case SNIFF_TYPE_VER_SCALE:
 
@@ -1606,8 +1606,8 @@ public class GameCube : MonoBehaviour {
                 bullet.transform.parent = this.transform;
                 bullet.transform.localScale = new Vector3(90, 90, 1);
                 bullet.transform.localPosition = new Vector3(90, 0, -2);
-                ChuiPropBulletScript cfs = (ChuiPropBulletScript) bullet.GetComponent(typeof(ChuiPropBulletScript));
-                cfs.SetTargetCube(this);
+                ChuiPropBulletScript bulletScript = (ChuiPropBulletScript) bullet.GetComponent(typeof(ChuiPropBulletScript));
+                bulletScript.SetTargetCube(this);
                 GameBottomViewBanner.GetInstance().NotifyPropUsed(1);
             }
             return;
@@ -1619,8 +1619,8 @@ public class GameCube : MonoBehaviour {
                 bullet.transform.parent = GameBottomViewBanner.GetInstance().transform.parent;
                 bullet.transform.localScale = new Vector3(100, 100, 1);
                 bullet.transform.position = new Vector3(GameBottomViewBanner.GetInstance().prop3Script.transform.position.x, GameBottomViewBanner.GetInstance().prop3Script.transform.position.y, GameBottomViewBanner.GetInstance().prop3Script.transform.position.z - 0.1f);
-                BombPropBulletScript cfs = (BombPropBulletScript) bullet.GetComponent(typeof(BombPropBulletScript));
-                cfs.SetTargetCube(this);
+                BombPropBulletScript bulletScript = (BombPropBulletScript) bullet.GetComponent(typeof(BombPropBulletScript));
+                bulletScript.SetTargetCube(this);
                 GameBottomViewBanner.GetInstance().NotifyPropUsed(3);
             }
             return;
@@ -2488,7 +2488,7 @@ public class GameCube : MonoBehaviour {
 		}
     }
 
-    public void EnableSpreadIce(int magicIndex = 0) {
+    public void EnableSpreadIce(int direction = 0) {
 		UISprite us;
 		if (this.transform.FindChild("Chain") == null) {
 			GameObject cp = Instantiate(FruitChainPrefab) as GameObject;
@@ -2501,7 +2501,7 @@ public class GameCube : MonoBehaviour {
 			us = this.transform.FindChild("Chain").GetComponent(typeof(UISprite)) as UISprite;
 		}
 		us.spriteName = "ChainIce";
-        switch (magicIndex) {
+        switch (direction) {
             case TOUCH_DIRECTION_UP:
                 us.transform.localPosition = new Vector3(0, 8 * 10, 0);
                 iTween.MoveTo(us.gameObject, iTween.Hash("position", new Vector3(0, 0, 0), "time", 0.5f, "islocal", true));
@@ -2602,7 +2602,7 @@ public class GameCube : MonoBehaviour {
         chainType = 3;
     }
 
-    public void EnableChain2(bool magicFlag = false) {
+    public void EnableChain2(bool restoreRotation = false) {
 		if (this.transform.FindChild("Chain") == null) {
 			GameObject cp = Instantiate(FruitChainPrefab) as GameObject;
 			cp.transform.parent = this.transform;
@@ -2614,7 +2614,7 @@ public class GameCube : MonoBehaviour {
 			chainSprite = this.transform.FindChild("Chain").GetComponent(typeof(UISprite)) as UISprite;
 		}
 		chainSprite.spriteName = "Chain2";
-        if (magicFlag) {
+        if (restoreRotation) {
             chainSprite.transform.localRotation = origRotation;
         }
 		chainType = 2;
