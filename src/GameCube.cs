@@ -250,13 +250,13 @@ public class GameCube : MonoBehaviour {
     /// </summary>
     public int GetPowerType() {
         if (_powerBomb) {
-            return 1;
+            return POWER_BOMB;
         }else if (_powerDestroyColum) {
-            return 3;
+            return POWER_DESTROY_COLUM;
         }else if (_powerDestroyRow) {
-            return 2;
+            return POWER_DESTROY_ROW;
         }else if (_powerDestroyThisType) {
-            return 5;
+            return POWER_DESTROY_THIS_TYPE;
         }
         return -1;
     }
@@ -1243,7 +1243,7 @@ public class GameCube : MonoBehaviour {
         }else {
             sniffDestroyScaleAmt -= sniffDestroyScaleStep * Time.deltaTime;
             if (sniffDestroyScaleAmt <= 1.1f) {
-                _sniff = 0;
+                _sniff = SNIFF_TYPE_NONE;
             }
         }
         transform.localScale = new Vector3(sniffDestroyScaleAmt, sniffDestroyScaleAmt, 1);
@@ -1309,7 +1309,7 @@ public class GameCube : MonoBehaviour {
                             case 1:
                                 sniffDestroyScaleAmt -= sniffDestroyScaleStep * Time.deltaTime;
                                 if (sniffDestroyScaleAmt <= 1.1f) {
-                                    _sniff = 0;
+                                    _sniff = SNIFF_TYPE_NONE;
                                     return;
                                 }
                                 break;
@@ -1325,14 +1325,14 @@ public class GameCube : MonoBehaviour {
                     if (sniffFallJumpDirection) {
                         switch (sniffFallJumpScaleTimes) {
                             case 1:
-                                sniffFallJumpWScaleAmt += 3 * Time.deltaTime;
+                                sniffFallJumpWScaleAmt += sniffFallJumpScaleStep * Time.deltaTime;
                                 if (sniffFallJumpWScaleAmt >= 1.08f) {
                                     sniffFallJumpDirection = false;
                                 }else {
                                 }
                                 break;
                             case 2:
-                                sniffFallJumpWScaleAmt += 3 * Time.deltaTime;
+                                sniffFallJumpWScaleAmt += sniffFallJumpScaleStep * Time.deltaTime;
                                 if (sniffFallJumpWScaleAmt >= 1.01f) {
                                     sniffFallJumpDirection = false;
                                     sniffFallJumpScaleTimes = 3;
@@ -1345,7 +1345,7 @@ public class GameCube : MonoBehaviour {
                     }else {
                         switch (sniffFallJumpScaleTimes) {
                             case 1:
-                                sniffFallJumpWScaleAmt -= 3 * Time.deltaTime;
+                                sniffFallJumpWScaleAmt -= sniffFallJumpScaleStep * Time.deltaTime;
                                 if (sniffFallJumpWScaleAmt <= 1f) {
                                     sniffFallJumpScaleTimes = 2;
                                     sniffFallJumpDirection = true;
@@ -1355,7 +1355,7 @@ public class GameCube : MonoBehaviour {
                                 }
                                 break;
                             case 2:
-                                sniffFallJumpWScaleAmt -= 3 * Time.deltaTime;
+                                sniffFallJumpWScaleAmt -= sniffFallJumpScaleStep * Time.deltaTime;
                                 if (sniffFallJumpWScaleAmt <= 1f) {
                                     sniffFallJumpScaleTimes = 3;
                                     sniffFallJumpDirection = true;
@@ -1374,14 +1374,14 @@ public class GameCube : MonoBehaviour {
                     if (sniffSelectJumpDirection) {
                         switch (sniffSelectJumpScaleTimes) {
                             case 1:
-                                sniffSelectJumpWScaleAmt -= 3 * Time.deltaTime;
+                                sniffSelectJumpWScaleAmt -= sniffSelectJumpScaleStep * Time.deltaTime;
                                 if (sniffSelectJumpWScaleAmt <= 0.88f) {
                                     sniffSelectJumpDirection = false;
                                 }else {
                                 }
                                 break;
                             case 2:
-                                sniffSelectJumpWScaleAmt -= 3 * Time.deltaTime;
+                                sniffSelectJumpWScaleAmt -= sniffSelectJumpScaleStep * Time.deltaTime;
                                 if (sniffSelectJumpWScaleAmt <= 0.99f) {
                                     sniffSelectJumpDirection = false;
                                     StopSniff();
@@ -1393,7 +1393,7 @@ public class GameCube : MonoBehaviour {
                     }else {
                         switch (sniffSelectJumpScaleTimes) {
                             case 1:
-                                sniffSelectJumpWScaleAmt += 3 * Time.deltaTime;
+                                sniffSelectJumpWScaleAmt += sniffSelectJumpScaleStep * Time.deltaTime;
                                 if (sniffSelectJumpWScaleAmt >= 1.06f) {
                                     sniffSelectJumpScaleTimes = 2;
                                     sniffSelectJumpDirection = true;
@@ -1401,7 +1401,7 @@ public class GameCube : MonoBehaviour {
                                 }
                                 break;
                             case 2:
-                                sniffSelectJumpWScaleAmt += 3 * Time.deltaTime;
+                                sniffSelectJumpWScaleAmt += sniffSelectJumpScaleStep * Time.deltaTime;
                                 if (sniffSelectJumpWScaleAmt >= 1f) {
                                     sniffSelectJumpScaleTimes = 3;
                                     sniffSelectJumpDirection = true;
@@ -1557,7 +1557,7 @@ public class GameCube : MonoBehaviour {
 
             transform.localScale = new Vector3(1, 1, 1);
         }
-        _sniff = 0;
+        _sniff = SNIFF_TYPE_NONE;
     }
 
 	private void OnClick() {
@@ -1608,7 +1608,7 @@ public class GameCube : MonoBehaviour {
                 bullet.transform.localPosition = new Vector3(90, 0, -2);
                 ChuiPropBulletScript bulletScript = (ChuiPropBulletScript) bullet.GetComponent(typeof(ChuiPropBulletScript));
                 bulletScript.SetTargetCube(this);
-                GameBottomViewBanner.GetInstance().NotifyPropUsed(1);
+                GameBottomViewBanner.GetInstance().NotifyPropUsed(GameBottomViewBanner.PROP_CHUI);
             }
             return;
         }
@@ -1621,7 +1621,7 @@ public class GameCube : MonoBehaviour {
                 bullet.transform.position = new Vector3(GameBottomViewBanner.GetInstance().prop3Script.transform.position.x, GameBottomViewBanner.GetInstance().prop3Script.transform.position.y, GameBottomViewBanner.GetInstance().prop3Script.transform.position.z - 0.1f);
                 BombPropBulletScript bulletScript = (BombPropBulletScript) bullet.GetComponent(typeof(BombPropBulletScript));
                 bulletScript.SetTargetCube(this);
-                GameBottomViewBanner.GetInstance().NotifyPropUsed(3);
+                GameBottomViewBanner.GetInstance().NotifyPropUsed(GameBottomViewBanner.PROP_BOMB);
             }
             return;
         }
@@ -1855,7 +1855,7 @@ public class GameCube : MonoBehaviour {
 		GameObject bullet = null;
 		GatherBullet gb;
 		
-		if (StageManager.GetInstance().StageMode == 12 || StageManager.GetInstance().IsGatherPig()) {
+		if (StageManager.GetInstance().StageMode == StageManager.MODE_PIG || StageManager.GetInstance().IsGatherPig()) {
             if (_type == 52 && !pigDestroyFlag) {
                 bullet = Instantiate(GatherBulletPrefab) as GameObject;
                 bullet.transform.parent = this.transform.parent.parent;
@@ -1879,11 +1879,11 @@ public class GameCube : MonoBehaviour {
             }
         }
 		
-		if (StageManager.GetInstance().StageMode == 12 || StageManager.GetInstance().IsGatherPig()) {
+		if (StageManager.GetInstance().StageMode == StageManager.MODE_PIG || StageManager.GetInstance().IsGatherPig()) {
 			return;
 		}
 		
-		if (StageManager.GetInstance().StageMode != 3) {
+		if (StageManager.GetInstance().StageMode != StageManager.MODE_GATHER) {
 			return;
 		}
 		
@@ -2523,7 +2523,7 @@ public class GameCube : MonoBehaviour {
                 break;
         }
         
-		iceType = 1;
+		iceType = ICE_1;
 	}
     
     public void DisableSpreadIce() {
@@ -2533,12 +2533,12 @@ public class GameCube : MonoBehaviour {
 			GameObject cp = this.transform.FindChild("Chain").gameObject;
 			Destroy(cp);
 		}
-		iceType = 0;
+		iceType = ICE_NONE;
 		MusicManager.GetInstance().PlaySE(31, 100, 3);
 	}
 	
 	public bool IsSpreadIce() {
-		return iceType == 1;
+		return iceType == ICE_1;
 	}
 
     public const int ICE_NONE = 0;
@@ -2567,7 +2567,7 @@ public class GameCube : MonoBehaviour {
 			chainSprite = this.transform.FindChild("Chain").GetComponent(typeof(UISprite)) as UISprite;
 		}
 		chainSprite.spriteName = "Chain1";
-		chainType = 1;
+		chainType = CHAIN_1;
 	}
 
     public void EnableChainLock() {
@@ -2583,7 +2583,7 @@ public class GameCube : MonoBehaviour {
         }
         chainSprite.spriteName = "ChainLock";
         origRotation = chainSprite.transform.localRotation;
-        chainType = 4;
+        chainType = CHAIN_4;
     }
 
     public void EnableChain3() {
@@ -2599,7 +2599,7 @@ public class GameCube : MonoBehaviour {
         }
         chainSprite.spriteName = "Chain3";
         origRotation = chainSprite.transform.localRotation;
-        chainType = 3;
+        chainType = CHAIN_3;
     }
 
     public void EnableChain2(bool restoreRotation = false) {
@@ -2617,7 +2617,7 @@ public class GameCube : MonoBehaviour {
         if (restoreRotation) {
             chainSprite.transform.localRotation = origRotation;
         }
-		chainType = 2;
+		chainType = CHAIN_2;
 	}
 	
 	public void DisableChain() {
@@ -2627,32 +2627,32 @@ public class GameCube : MonoBehaviour {
 			GameObject cp = this.transform.FindChild("Chain").gameObject;
 			Destroy(cp);
 		}
-		chainType = 0;
+		chainType = CHAIN_NONE;
 	}
 	
 	public bool IsChain1() {
-		if (chainType == 1) {
+		if (chainType == CHAIN_1) {
 			return true;
 		}
 		return false;
 	}
 	
 	public bool IsChain2() {
-		if (chainType == 2) {
+		if (chainType == CHAIN_2) {
 			return true;
 		}
 		return false;
 	}
 
 	public bool IsChain3() {
-		if (chainType == 3) {
+		if (chainType == CHAIN_3) {
 			return true;
 		}
 		return false;
 	}
 
     public bool IsChainLock() {
-        if (chainType == 4) {
+        if (chainType == CHAIN_4) {
             return true;
         }
         return false;
@@ -2662,7 +2662,7 @@ public class GameCube : MonoBehaviour {
 	/// A black hole also counts as chained, so it blocks pressing and egg growth like a chain.
 	/// </summary>
 	public bool IsChained() {
-		if (chainType == 2 || chainType == 1 || chainType == 3 || chainType == 4) {
+		if (chainType == CHAIN_2 || chainType == CHAIN_1 || chainType == CHAIN_3 || chainType == CHAIN_4) {
 			return true;
 		}
         if (IsBlackHole()) {
