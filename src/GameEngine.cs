@@ -363,7 +363,7 @@ public partial class GameEngine : MonoBehaviour {
 						&& !StageManager.GetInstance().BackgroundBlankNoFruitMud2(_gameInitIndexX, _gameInitIndexY)
 						&& !StageManager.GetInstance().BackgroundBlankNoFruitMud3(_gameInitIndexX, _gameInitIndexY)) {
 						int type = GenerateRandomType(_gameInitIndexX, _gameInitIndexY);
-						if(StageManager.GetInstance().StageMode == 4
+						if(StageManager.GetInstance().StageMode == StageManager.MODE_DIAMOND
 							&& _gameInitIndexX == StageManager.GetInstance().GetToppestRow() 
 							&& _gameInitIndexY == _nextDiamondPos
 						   && type != 100) {
@@ -460,12 +460,12 @@ public partial class GameEngine : MonoBehaviour {
 							if(_trappedFruit1 == null) {
 								_trappedFruit1 = cubeObj;
 								_trappedFruit1Type = type;
-								cube.TrappedType = 1;
+								cube.TrappedType = GameCube.TRAPPED_TYPE_1;
 								cube.TargetTrappedCredit = StageManager.GetInstance().GetRescueCredit(1);
 							} else {
 								_trappedFruit2 = cubeObj;
 								_trappedFruit2Type = type;
-								cube.TrappedType = 1;
+								cube.TrappedType = GameCube.TRAPPED_TYPE_1;
 								cube.TargetTrappedCredit = StageManager.GetInstance().GetRescueCredit(2);
 							}
 							cube.TrappedCredit = 0;
@@ -475,12 +475,12 @@ public partial class GameEngine : MonoBehaviour {
 							if(_trappedFruit1 == null) {
 								_trappedFruit1 = cubeObj;
 								_trappedFruit1Type = type;
-								cube.TrappedType = 2;
+								cube.TrappedType = GameCube.TRAPPED_TYPE_IN_MUD;
 								cube.TargetTrappedCredit = StageManager.GetInstance().GetRescueCredit(1);
 							} else {
 								_trappedFruit2 = cubeObj;
 								_trappedFruit2Type = type;
-								cube.TrappedType = 2;
+								cube.TrappedType = GameCube.TRAPPED_TYPE_IN_MUD;
 								cube.TargetTrappedCredit = StageManager.GetInstance().GetRescueCredit(2);
 							}
 							cube.TrappedCredit = 0;

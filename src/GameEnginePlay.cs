@@ -1161,7 +1161,7 @@ public partial class GameEngine : MonoBehaviour {
 		}
 		int count = StageData.GetInstance().GetCubeTypeCount();
 		int type = UnityEngine.Random.Range(1, count + 1);
-		if(StageManager.GetInstance().StageMode == 4 && _currentDiamondNum == 0 && column == _nextDiamondPos
+		if(StageManager.GetInstance().StageMode == StageManager.MODE_DIAMOND && _currentDiamondNum == 0 && column == _nextDiamondPos
 			&& StageManager.GetInstance().GetGatheredNum(1) < StageManager.GetInstance().GetGatherTarget(1)) {
 			type = 100;
 			_currentDiamondNum ++;
@@ -1759,7 +1759,7 @@ public partial class GameEngine : MonoBehaviour {
 		}
 		_iceDestroyed = false;
 		_bugDestroyed = false;
-		if(StageManager.GetInstance().StageMode == 12 || StageManager.GetInstance().IsGatherPig()) {
+		if(StageManager.GetInstance().StageMode == StageManager.MODE_PIG || StageManager.GetInstance().IsGatherPig()) {
 			int px, py;
 			GameObject fruit = GetARandomFruitForPig(out px, out py);
 			if(fruit != null) {
