@@ -199,7 +199,7 @@ public partial class GameEngine : MonoBehaviour {
 									powerTag.transform.localScale = new Vector3(1, 1, 1);
 									powerTag.transform.position = new Vector3(GameTopBannerView.GetInstance().transform.position.x,
 										         					GameTopBannerView.GetInstance().transform.position.y,
-								                                    GameTopBannerView.GetInstance().transform.position.z - SPEED_FACTOR_ACC);
+								                                    GameTopBannerView.GetInstance().transform.position.z - BULLET_Z_OFFSET);
 									powerTag.name = "powerTag";
 									SplashTimeBulletScript script = powerTag.GetComponent(typeof(SplashTimeBulletScript)) as SplashTimeBulletScript;
 									script.SetTarget(targetx, targety);
@@ -221,7 +221,7 @@ public partial class GameEngine : MonoBehaviour {
 									powerTag.transform.localScale = new Vector3(1, 1, 1);
 									powerTag.transform.position = new Vector3(GameTopBannerView.GetInstance().transform.position.x,
 										         					GameTopBannerView.GetInstance().transform.position.y,
-								                                    GameTopBannerView.GetInstance().transform.position.z - SPEED_FACTOR_ACC);
+								                                    GameTopBannerView.GetInstance().transform.position.z - BULLET_Z_OFFSET);
 									SplashTimeBulletScript script = powerTag.GetComponent(typeof(SplashTimeBulletScript)) as SplashTimeBulletScript;
 									script.SetTarget(targetx, targety);
 									MusicManager.GetInstance().PlaySE(8, 100, 3);
@@ -245,7 +245,7 @@ public partial class GameEngine : MonoBehaviour {
 				if(_timeBonusValue > 0) {
 					GameClock.GetInstance().UpdateTimeEx(timeLimit * 1000 - _timeBonusValue * 1000, timeLimit);
 					if(_timeBonusValue % _timeBonusStep == 0) {
-						if(_timeFrameIndex % INTERSTITIAL_GAP_FRAMES == 0) {
+						if(_timeFrameIndex % COIN_SOUND_FRAME_GAP == 0) {
 							MusicManager.GetInstance().PlaySE(18, 100, 2);
 						}
 						UserManager.GetInstance().AddCorns(1);

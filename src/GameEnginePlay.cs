@@ -7,8 +7,8 @@ public partial class GameEngine : MonoBehaviour {
 
 	// Extra rows of delay in the lose animation.
 	public const int GAME_BACKGROUND_SPLASH_GAP = 5;
-	private const float SPEED_FACTOR_ACC = 0.1f;
-	private const int INTERSTITIAL_GAP_FRAMES = 4;
+	private const float BULLET_Z_OFFSET = 0.1f;
+	private const int COIN_SOUND_FRAME_GAP = 4;
 	private const int GAME_CLEAR_FRAME_COUNTS = 150;
 
 	// Cells per second a cube moves; swaps and slow moves take a part of it (GameCube.MoveSpeed).
