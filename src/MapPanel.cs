@@ -84,7 +84,7 @@ public class MapPanel : MonoBehaviour {
 	}
 
 
-	public Vector3 GetStagePositionEx1(int targetStage){
+	public Vector3 GetStageWorldPosition(int targetStage){
 		if (targetStage < 1 || targetStage > stageNum) {
 			Debug.Log("MapPanel   GetStagePosition  000");
 			return new Vector3 (0, 0, 0);
