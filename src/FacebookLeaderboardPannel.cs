@@ -120,13 +120,13 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 			// Hours, minutes and seconds since the last invite drive a countdown to the 24-hour
 			// mark. For example, 1h30m15s elapsed gives 1, 90 and 5415, so h=22, m=29, s=44 and
 			// the label shows "22:29:44".
-			int seconds = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalHours);
-			int secondsMinutes = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalMinutes); 
-			int secondsSeconds = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalSeconds); 
+			int hours = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalHours);
+			int minutes = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalMinutes); 
+			int seconds = (int)(dTimeNow.Subtract( _lastInviteTime ).TotalSeconds); 
 				
-			int h = 23 - seconds % 24;
-			int m = 59 - secondsMinutes % 60;
-			int s = 59 - secondsSeconds % 60;
+			int h = 23 - hours % 24;
+			int m = 59 - minutes % 60;
+			int s = 59 - seconds % 60;
 			inviteRewardButtonLabel.text = h.ToString("00") + ":" + m.ToString("00") + ":" + s.ToString("00");
 			_inviteLabelText = inviteRewardButtonLabel.text;
 		}
@@ -182,9 +182,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 			return FB.AccessToken;
 		}
 
-		string token = PlayerPrefs.GetString(FACEBOOK_TOKEN_RECORD, string.Empty);
-
-		return token;
+		return PlayerPrefs.GetString(FACEBOOK_TOKEN_RECORD, string.Empty);
 	}
 	
 	
@@ -296,17 +294,17 @@ public class FacebookLeaderboardPannel : MonoBehaviour
 
 		Debug.Log( "URL = " + url );
 		
-		string aaa;
+		string requestIdsText;
 		int found = url.IndexOf( "request_ids=" );
-		int idx2 = url.IndexOf( "&ref=" );
-		Debug.Log( "index request_ids = " + found + ", ref index=" + idx2 );
+		int refIndex = url.IndexOf( "&ref=" );
+		Debug.Log( "index request_ids = " + found + ", ref index=" + refIndex );
 		// 12 is the length of "request_ids=". The ids lie between that tag and "&ref=". For
 		// example, "...request_ids=11,22&ref=x" yields "11,22", which is split into ["11","22"].
-		if( found >= 0 && idx2 >= 0 && idx2 > (found+12) )
+		if( found >= 0 && refIndex >= 0 && refIndex > (found+12) )
 		{
-			aaa = url.Substring( found+12, idx2-found-12);
-			Debug.Log( "request id string=" + aaa );
-			urlRequestIds = aaa.Split( new char[]{','} );
+			requestIdsText = url.Substring( found+12, refIndex-found-12);
+			Debug.Log( "request id string=" + requestIdsText );
+			urlRequestIds = requestIdsText.Split( new char[]{','} );
 			for( int i=0; i<urlRequestIds.Length; i++)
 			{
 				Debug.Log( "Request id[" + i + "]=" + urlRequestIds[i] );
@@ -748,7 +746,7 @@ public class FacebookLeaderboardPannel : MonoBehaviour
         }
 	}
 
-	public void NotifyStageFinished(int ss)
+	public void NotifyStageFinished(int stage)
 	{
 		if(!FB.IsLoggedIn)
 		{
@@ -1688,12 +1686,12 @@ public class FacebookLeaderboardPannel : MonoBehaviour
         	_fScoItem.UpdateFriendProfile();
     	}
 
-		FriendIconItemScript _fScoItem2;
+		FriendIconItemScript _fIconItem;
     	for(int i = 0; i < facebookFriendsPlayerIconObj.transform.childCount; i ++)
     	{
         	go = facebookFriendsPlayerIconObj.transform.GetChild( i ).gameObject;
-        	_fScoItem2 = go.GetComponent(typeof(FriendIconItemScript)) as FriendIconItemScript;
-        	_fScoItem2.UpdateFriendProfile();
+        	_fIconItem = go.GetComponent(typeof(FriendIconItemScript)) as FriendIconItemScript;
+        	_fIconItem.UpdateFriendProfile();
     	}
 	}
 }
