@@ -38,12 +38,12 @@ public class FacebookConnectButton : UnityEngine.MonoBehaviour {
             }
         }
     }
-    void OnPress(bool p) {
+    void OnPress(bool isPressed) {
         // Once logged in, the button stays dimmed and ignores presses and clicks.
         if (_enabled == false) {
             return;
         }
-        if (p) {
+        if (isPressed) {
             _sprite.color = new UnityEngine.Color(0.7f, 0.7f, 0.7f, 1.0f);
         }
         else {
