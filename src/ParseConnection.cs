@@ -616,15 +616,15 @@ public class ParseConnection : MonoBehaviour
         friendsScore.Sort(( a, b ) => {
             Dictionary<string, object> aRecord1 = a as Dictionary<string, object>;
             Dictionary<string, object> aRecord2 = b as Dictionary<string, object>;
-            int aScore1 = 0;
-            int aScore2 = 0;
+            int highestStage1 = 0;
+            int highestStage2 = 0;
             int theScore;
             for(int stage = 1; stage <= MapPanel.STAGE_NUM; stage ++)
             {
                 theScore = int.Parse( aRecord1["level"+stage].ToString());
                 if(	theScore > 0 )
                 {
-                    aScore1 = stage;
+                    highestStage1 = stage;
                 }
                 else
                 {
@@ -637,7 +637,7 @@ public class ParseConnection : MonoBehaviour
                 theScore = int.Parse( aRecord2["level"+stage].ToString());
                 if(	theScore > 0 )
                 {
-                    aScore2 = stage;
+                    highestStage2 = stage;
                 }
                 else
                 {
@@ -645,7 +645,7 @@ public class ParseConnection : MonoBehaviour
                 }
             }
 
-            return aScore2.CompareTo(aScore1);
+            return highestStage2.CompareTo(highestStage1);
         });
     }
     
