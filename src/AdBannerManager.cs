@@ -47,7 +47,7 @@ public class AdBannerManager : MonoBehaviour
 		//Android
 
 		useriAD = false;
-		if(((int)Screen.height * 640f/Screen.width - 960f)/2 >= DEFINE_BANNER_HEIGHT)
+		if((Screen.height * 640f/Screen.width - 960f)/2 >= DEFINE_BANNER_HEIGHT)
 		{
 			//use admob
 			userAdmob = true;
@@ -100,7 +100,7 @@ public class AdBannerManager : MonoBehaviour
 			return false;
 		}
 		#if UNITY_ANDROID
-		if(((int)Screen.height * 640f/Screen.width - 960f)/2 >= DEFINE_BANNER_HEIGHT)
+		if((Screen.height * 640f/Screen.width - 960f)/2 >= DEFINE_BANNER_HEIGHT)
 		{
 			return true;
 		}
@@ -209,7 +209,7 @@ public class AdBannerManager : MonoBehaviour
 						i = 100;
 						interstitialNextType = INTERSTITIAL_TYPE_UPSIGHT;
 						ChartboostSDK.CBExternal.showInterstitial(ChartboostSDK.CBLocation.Default);
-						displayedAd = 1;
+						displayedAd = INTERSTITIAL_TYPE_CB;
 					}
 					break;
 				case INTERSTITIAL_TYPE_UPSIGHT:
@@ -219,7 +219,7 @@ public class AdBannerManager : MonoBehaviour
 						interstitialNextType = INTERSTITIAL_TYPE_ADMOB;
 						Debug.Log ("MyAdLogHas cached unity ads. Display it");
 						UnityEngine.Advertisements.Advertisement.Show("defaultVideoAndPictureZone");
-						displayedAd = 2;
+						displayedAd = INTERSTITIAL_TYPE_UPSIGHT;
 					}
 					break;
 				case INTERSTITIAL_TYPE_ADMOB:
@@ -230,7 +230,7 @@ public class AdBannerManager : MonoBehaviour
 						i = 100;
 						interstitialNextType = INTERSTITIAL_TYPE_CB;
 						interstitial.Show();
-						displayedAd = 3;
+						displayedAd = INTERSTITIAL_TYPE_ADMOB;
 					}
 					#endif
 					break;
@@ -250,7 +250,7 @@ public class AdBannerManager : MonoBehaviour
 				#endif
 				ChartboostSDK.CBExternal.cacheInterstitial(ChartboostSDK.CBLocation.Default);
 				break;
-			case 1:
+			case INTERSTITIAL_TYPE_CB:
 				//Chartboost
 				Debug.Log("MyAdLog  MMMMMMMMMMM  start cache CB and unity and Admob");
 				if(!ChartboostSDK.CBExternal.hasInterstitial(ChartboostSDK.CBLocation.Default))
@@ -266,7 +266,7 @@ public class AdBannerManager : MonoBehaviour
 				}
 				#endif
 				break;
-			case 2:
+			case INTERSTITIAL_TYPE_UPSIGHT:
 				//Unity
 				Debug.Log("MyAdLogMMMMMMMMMMM  start cache CB and Admob");
 				if(!ChartboostSDK.CBExternal.hasInterstitial(ChartboostSDK.CBLocation.Default))
@@ -282,7 +282,7 @@ public class AdBannerManager : MonoBehaviour
 				}
 				#endif
 				break;
-			case 3:
+			case INTERSTITIAL_TYPE_ADMOB:
 				//admob
 				Debug.Log("MyAdLogMMMMMMMMMMM  start cache CB and Upsight");
 				if(!ChartboostSDK.CBExternal.hasInterstitial(ChartboostSDK.CBLocation.Default))
