@@ -34,7 +34,7 @@ public class MyUIRoot : MonoBehaviour {
 		// minus 20 is 156, halved is 78. The banner removes another 85.
 		magicValue =  Screen.height * 640/Screen.width - 960 ;
 		if(AdBannerManager.WillDisplayAD()){
-			magicValue = magicValue - 85;
+			magicValue = magicValue - AdBannerManager.DEFINE_BANNER_HEIGHT;
 		}
 
 		magicValue = magicValue - 20;//向下偏
@@ -77,14 +77,14 @@ public class MyUIRoot : MonoBehaviour {
 
 		_uiRoot.manualHeight = Screen.height;
 
-		float size1 = 640.0f / Screen.width;
-		float size2 = 960.0f / Screen.height;
+		float sizeForWidth = 640.0f / Screen.width;
+		float sizeForHeight = 960.0f / Screen.height;
 		
-		if(size1 > size2){
-			_uiCamera.orthographicSize = size1;
+		if(sizeForWidth > sizeForHeight){
+			_uiCamera.orthographicSize = sizeForWidth;
 		}else{
 
-			_uiCamera.orthographicSize = size2;
+			_uiCamera.orthographicSize = sizeForHeight;
 		}
 
 		// Scaling by 2/manualHeight lets one pixel map to one engine unit.
