@@ -605,14 +605,14 @@ public partial class GameEngine : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A cube left its cell: destroyed (scored when flag is set), gathered, or sliding to a
+	/// A cube left its cell: destroyed (and scored when scored), gathered, or sliding to a
 	/// neighbouring column. The cells it leaves are filled again.
 	/// </summary>
-	public void NotifyCubeDestroyed(int x, int y, GameObject cube, int lastX, int lastY, bool flag) {
+	public void NotifyCubeDestroyed(int x, int y, GameObject cube, int lastX, int lastY, bool scored) {
 		if(_cubeData == null) {
 			return;
 		}
-		if(_slidingCubes.Contains(cube) && !flag) {
+		if(_slidingCubes.Contains(cube) && !scored) {
 			_slidingCubes.Remove(cube);
 			if(InBoard(x, y) && _cubeData[x, y] == cube) {
 				_cubeData[x, y] = null;
@@ -625,7 +625,7 @@ public partial class GameEngine : MonoBehaviour {
 		allCubes.Remove(cube);
 		_slidingCubes.Remove(cube);
 		GameCube gc = cube.GetComponent(typeof(GameCube)) as GameCube;
-		if(flag) {
+		if(scored) {
 			GameView.GetInstance().AddScore(gc.FruitScore * scoreFactor);
 			// A diamond taken (a gathered one comes with false) lets the next one be born.
 			if(gc.IsDiamondCube()) {
@@ -640,8 +640,8 @@ public partial class GameEngine : MonoBehaviour {
 		CheckBoardSettled();
 	}
 
-	public void NotifyCubeDestroyedEx1(int x, int y, GameObject cube, int lastX, int lastY, bool flag) {
-		NotifyCubeDestroyed(x, y, cube, lastX, lastY, flag);
+	public void NotifyCubeDestroyedEx1(int x, int y, GameObject cube, int lastX, int lastY, bool scored) {
+		NotifyCubeDestroyed(x, y, cube, lastX, lastY, scored);
 	}
 
 	// Removes the cube from every cell that holds it.
